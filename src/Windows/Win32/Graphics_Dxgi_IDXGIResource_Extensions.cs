@@ -1,0 +1,126 @@
+/*
+ * Extension methods for a graphics resource's interface that take ordinary in and out arguments,
+ * pin them with fixed and pass their addresses to the matching interface methods. GetParent and
+ * GetDevice ask for an interface by the GUID of the type argument and wrap the returned pointer in
+ * a runtime object. They release the raw reference in a finally block, so the wrapper is the only
+ * reference the caller keeps. GetSharedHandle returns its result as an owning handle object.
+ */
+using Microsoft.Win32.SafeHandles;
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Windows.Win32.Foundation;
+using Windows.Win32.Graphics.Dxgi;
+namespace Windows.Win32
+{
+    [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.Windows.CsWin32", "0.3.371+aa9216f052.RR")]
+    internal static class Graphics_Dxgi_IDXGIResource_Extensions
+    {
+        internal static unsafe void SetPrivateData(this Windows.Win32.Graphics.Dxgi.IDXGIResource @this, in global::System.Guid Name, uint DataSize, void* pData)
+        {
+            fixed (global::System.Guid* Name2 = &Name)
+            {
+                @this.SetPrivateData(Name2, DataSize, pData);
+            }
+        }
+
+        internal static unsafe void SetPrivateDataInterface(this Windows.Win32.Graphics.Dxgi.IDXGIResource @this, in global::System.Guid Name, [global::System.Runtime.InteropServices.Optional] object pUnknown)
+        {
+            fixed (global::System.Guid* Name2 = &Name)
+            {
+                @this.SetPrivateDataInterface(Name2, pUnknown);
+            }
+        }
+
+        /// <summary>
+        /// pDataSize works in both directions: the caller's buffer size goes in, and the native
+        /// side can write the stored size back into the same variable.
+        /// </summary>
+        internal static unsafe void GetPrivateData(this Windows.Win32.Graphics.Dxgi.IDXGIResource @this, in global::System.Guid Name, ref uint pDataSize, void* pData)
+        {
+            fixed (global::System.Guid* Name2 = &Name)
+            {
+                @this.GetPrivateData(Name2, ref pDataSize, pData);
+            }
+        }
+
+        /// <summary>
+        /// T's GUID is the interface ID requested, so T must be an interface type the parent
+        /// supports.
+        /// </summary>
+        [OverloadResolutionPriority(1)]
+        internal static unsafe void GetParent<T>(this Windows.Win32.Graphics.Dxgi.IDXGIResource @this, out T ppParent) where T : class
+        {
+            void* ppParent2 = default;
+            try
+            {
+                global::System.Guid PwszObjectName = typeof(T).GUID;
+                @this.GetParent(&PwszObjectName, out ppParent2);
+                ppParent = ppParent2 == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppParent2);
+            }
+            finally
+            {
+                if (ppParent2 != null)
+                {
+                    Marshal.Release((nint)ppParent2);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Follows the same pattern as GetParent: T's GUID selects the interface, a null pointer
+        /// becomes null, and the raw reference is released in the finally even when the cast to T
+        /// throws.
+        /// </summary>
+        [OverloadResolutionPriority(1)]
+        internal static unsafe void GetDevice<T>(this Windows.Win32.Graphics.Dxgi.IDXGIResource @this, out T ppDevice) where T : class
+        {
+            void* ppDevice2 = default;
+            try
+            {
+                global::System.Guid PwszObjectName = typeof(T).GUID;
+                @this.GetDevice(&PwszObjectName, out ppDevice2);
+                ppDevice = ppDevice2 == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppDevice2);
+            }
+            finally
+            {
+                if (ppDevice2 != null)
+                {
+                    Marshal.Release((nint)ppDevice2);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The raw HANDLE is written into a local first because a SafeFileHandle cannot be filled
+        /// through a pointer. The wrapper is created with ownsHandle set to true, so disposing or
+        /// finalizing it closes the value.
+        /// </summary>
+        internal static unsafe void GetSharedHandle(this Windows.Win32.Graphics.Dxgi.IDXGIResource @this, out SafeFileHandle pSharedHandle)
+        {
+            HANDLE pSharedHandle2;
+            @this.GetSharedHandle(&pSharedHandle2);
+            pSharedHandle = new SafeFileHandle((IntPtr)pSharedHandle2.Value, true);
+        }
+
+        internal static unsafe void GetUsage(this Windows.Win32.Graphics.Dxgi.IDXGIResource @this, out DXGI_USAGE pUsage)
+        {
+            fixed (DXGI_USAGE* pUsage2 = &pUsage)
+            {
+                @this.GetUsage(pUsage2);
+            }
+        }
+
+        /// <summary>
+        /// The current eviction priority is written into the caller's variable through its pinned
+        /// address.
+        /// </summary>
+        internal static unsafe void GetEvictionPriority(this Windows.Win32.Graphics.Dxgi.IDXGIResource @this, out DXGI_RESOURCE_PRIORITY pEvictionPriority)
+        {
+            fixed (DXGI_RESOURCE_PRIORITY* pEvictionPriority2 = &pEvictionPriority)
+            {
+                @this.GetEvictionPriority(pEvictionPriority2);
+            }
+        }
+    }
+}
