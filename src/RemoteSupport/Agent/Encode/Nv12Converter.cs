@@ -155,6 +155,43 @@ namespace RemoteSupport.Agent.Encode {
       }
     }
 
+    // Converts the chroma row pairs y0..y1 (destination rows 2*y0 .. 2*y1-1): each pair's two
+    // BGRX lines give two luma rows and, averaged over every 2×2 block, one interleaved U/V row.
+    // Y = 16 + (YR·R + YG·G + YB·B), U/V = 128 + (…) in 16.16 with rounding.
+    static unsafe void RunBand(Job job, int y0, int y1) {
+      int w = job.DstW;
+      byte[] lines = new byte[w * 8], cache = job.Copy ? null : new byte[w * 8];
+      int id0 = -1, id1 = -1;
+      fixed (int* xo0 = job.Xo0, xo1 = job.Xo1, wx = job.Wx)
+      fixed (byte* l = lines, c = cache) {
+        byte* src = (byte*)job.Src, dst = (byte*)job.Dst;
+        byte* uvPlane = dst + (long)w * job.DstH;
+        for (int cy = y0; cy < y1; cy++) {
+          for (int k = 0; k < 2; k++) {
+            int dy = cy * 2 + k;
+            byte* line = l + k * w * 4;
+            if (job.Copy) FillRowCopy(src, job.SrcStride, Math.Min(dy, job.SrcH - 1), xo0, w, line);
+            else FillRowBilinear(src, job.SrcStride, job.SrcH, dy, job.DstH, xo0, xo1, wx, w, line, c, ref id0, ref id1);
+            byte* yRow = dst + (long)dy * w;
+            for (int x = 0; x < w; x++) {
+              byte* p = line + x * 4; // B, G, R, X
+              yRow[x] = (byte)(16 + ((YR * p[2] + YG * p[1] + YB * p[0] + 0x8000) >> 16));
+            }
+          }
+          byte* uv = uvPlane + (long)cy * w;
+          byte* a = l, b = l + w * 4;
+          for (int x = 0; x < w; x += 2) {
+            // Sums of the four pixels; dividing by 4 happens in the final shift (16 + 2 bits).
+            int sb = a[x * 4] + a[x * 4 + 4] + b[x * 4] + b[x * 4 + 4];
+            int sg = a[x * 4 + 1] + a[x * 4 + 5] + b[x * 4 + 1] + b[x * 4 + 5];
+            int sr = a[x * 4 + 2] + a[x * 4 + 6] + b[x * 4 + 2] + b[x * 4 + 6];
+            uv[x] = (byte)(128 + ((UR * sr + UG * sg + UB * sb + 0x20000) >> 18));
+            uv[x + 1] = (byte)(128 + ((VR * sr + VG * sg + VB * sb + 0x20000) >> 18));
+          }
+        }
+      }
+    }
+
     /// <summary>
     /// Bundles all inputs for RunBand; Src and Dst are raw addresses, valid only while their memory
     /// stays pinned or held by the caller.

@@ -33,10 +33,10 @@ namespace RemoteSupport.Agent.Session
             // other reason is ignored even if a request is pending.
             if (outstandingCancels > 0)
             {
-                return reason == "cancelled" ? RequestEndDecision.CancelReply : RequestEndDecision.Ignore;
+                return reason == "cancelled" ? RequestEndDecision.CancelReply : RequestEndDecision.IgnoreStale;
             }
 
-            return hasPending ? RequestEndDecision.End : RequestEndDecision.Ignore;
+            return hasPending ? RequestEndDecision.End : RequestEndDecision.IgnoreStale;
         }
     }
 }

@@ -342,7 +342,7 @@ namespace RemoteSupport.Agent.Session
                     int acquireTimeout = current.Kind == "gdi" ? 0 : AcquireTimeoutMs;
                     FrameData frame;
                     CaptureResult result = current.Acquire(acquireTimeout, out frame);
-                    if (result == CaptureResult.Frame)
+                    if (result == CaptureResult.NewFrame)
                     {
                         double now = clock.Elapsed.TotalMilliseconds;
                         // Keeps a steady cadence but never bursts to catch up. With a 66.7 ms
@@ -476,7 +476,7 @@ namespace RemoteSupport.Agent.Session
                 {
                     FrameData f;
                     CaptureResult r = probe.Acquire(0, out f);
-                    if (r != CaptureResult.Frame)
+                    if (r != CaptureResult.NewFrame)
                     {
                         // Only AccessLost counts as a failure. Other non-frame results just return
                         // false.
