@@ -20,7 +20,7 @@ namespace RemoteSupport.Agent.SelfTest
     {
         public static int Run(SelfTestLog log, string dir)
         {
-            int monitors = MonitorEnumerator.GetMonitors().Count;
+            int monitors = MonitorEnumerator.GetMonitors().Length;
             bool pass;
             using (BorderOverlay overlay = BorderOverlay.ShowAll())
             {

@@ -44,7 +44,7 @@ namespace RemoteSupport.Agent.SelfTest
 
         public static int Run(SelfTestLog log)
         {
-            var monitors = MonitorEnumerator.GetMonitors();
+            IList<MonitorInfo> monitors = MonitorEnumerator.GetMonitors();
             log.Info("monitors: " + monitors.Count);
 
             // DPI is only logged; a failed query logs "unknown" and does not fail the test.
