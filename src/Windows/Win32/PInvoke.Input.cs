@@ -11,7 +11,6 @@ using Windows.Win32.UI.Input.KeyboardAndMouse;
 
 namespace Windows.Win32
 {
-    [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.371+aa9216f052.RR")]
     internal static partial class PInvoke
     {
         /// <summary>Queues the inputs in order; returns how many were inserted, 0 when blocked.</summary>

@@ -2,7 +2,7 @@
  * Hand-written stand-ins for the CsWin32-generated Windows.Win32.Foundation types the code uses
  * (the generator package is not served here): HRESULT, BOOL, HWND, COLORREF, plus the HMONITOR
  * handle from Graphics.Gdi. Same shapes as the generated ones: one Value field, the conversions
- * callers use, and HRESULT's Succeeded/Failed/ThrowOnFailure.
+ * callers use, and HRESULT's Succeeded/Failed/ThrowOnFailure and the codes the encoder tests.
  */
 namespace Windows.Win32.Foundation
 {
@@ -21,6 +21,9 @@ namespace Windows.Win32.Foundation
         public override string ToString() => string.Format(global::System.Globalization.CultureInfo.InvariantCulture, "0x{0:X8}", this.Value);
         internal bool Succeeded => this.Value >= 0;
         internal bool Failed => this.Value < 0;
+
+        internal static readonly HRESULT MF_E_TRANSFORM_NEED_MORE_INPUT = (HRESULT)unchecked((int)0xC00D6D72);
+        internal static readonly HRESULT MF_E_TRANSFORM_STREAM_CHANGE = (HRESULT)unchecked((int)0xC00D6D61);
 
         /// <summary>Throws the exception Marshal maps this HRESULT to when it is a failure.</summary>
         internal HRESULT ThrowOnFailure(nint errorInfo = default)
