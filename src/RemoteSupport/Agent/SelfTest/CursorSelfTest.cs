@@ -20,7 +20,8 @@ namespace RemoteSupport.Agent.SelfTest
         public static bool Run(SelfTestLog log, string dir)
         {
             Cursor cursor = Cursors.Arrow;
-            Size size = cursor.Size;
+            // Mono reports an empty size for the standard cursors; they draw at the system cursor size.
+            Size size = cursor.Size.IsEmpty ? SystemInformation.CursorSize : cursor.Size;
             byte[] onBlack = Render(cursor, size, Color.Black);
             byte[] onWhite = Render(cursor, size, Color.White);
             byte[] bgra = CursorBitmap.Compose(onBlack, onWhite, size.Width, size.Height);
