@@ -37,7 +37,7 @@ namespace RemoteSupport.Agent.Session
     /// <summary>서버가 보내 준 상담원 목록의 한 항목.</summary>
     internal sealed class TechEntry
     {
-        public int Id;
-        public string Name = "";
+        public int Id { get; set; }
+        public string Name { get; set; } = "";
     }
 }
