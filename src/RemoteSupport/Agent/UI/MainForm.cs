@@ -3,8 +3,8 @@
  * link state in a status label, lists the technicians the server offers, asks for confirmation
  * (RequestConfirmForm) before sending a request, and offers cancel while the request waits. Once
  * the session is active it shows the '보는 중' border, opens chat (ChatForm), sends a picked file,
- * reports file and explorer activity, and, when the run may elevate, relaunches itself elevated
- * with --resume (ResumeArgs) and hands the session off. Every AgentLink event arrives on the
+ * reports file and explorer activity, and relaunches itself with --resume (ResumeArgs) and hands the
+ * session off: elevated (runas) in a normal run, with the same rights in the handoff self-test. Every AgentLink event arrives on the
  * link's worker thread and is marshalled to the UI thread with BeginInvoke.
  */
 using System;
@@ -64,7 +64,7 @@ internal sealed class MainForm : Form
         endButton = MakeButton("연결 종료", 236, 244);
         chatButton = MakeButton("채팅", 12, 284);
         fileButton = MakeButton("파일 보내기", 124, 284);
-        elevateButton = MakeButton("관리자 권한", 236, 284);
+        elevateButton = MakeButton("관리자로 재실행", 236, 284);
 
         requestButton.Click += delegate { RequestSelected(); };
         techList.DoubleClick += delegate { RequestSelected(); };
@@ -211,7 +211,6 @@ internal sealed class MainForm : Form
         cancelButton.Enabled = !linkEnded && state == LinkState.RequestPending;
         chatButton.Enabled = active;
         fileButton.Enabled = active;
-        elevateButton.Visible = elevateOnRelaunch;
         elevateButton.Enabled = active;
         endButton.Text = linkEnded ? "닫기" : "연결 종료";
     }
@@ -245,7 +244,7 @@ internal sealed class MainForm : Form
     }
 
     /// <summary>
-    /// 관리자 권한으로 다시 실행하고 세션을 넘깁니다. 새 인스턴스는 --resume으로 같은 세션에 복귀합니다.
+    /// 관리자 권한으로(핸드오프 점검에서는 같은 권한으로) 다시 실행하고 세션을 넘깁니다. 새 인스턴스는 --resume으로 같은 세션에 복귀합니다.
     /// 사용자가 권한 상승을 거절하면 이 인스턴스가 그대로 계속합니다.
     /// </summary>
     private void RelaunchElevated()
@@ -257,7 +256,7 @@ internal sealed class MainForm : Form
             Process.Start(new ProcessStartInfo(Application.ExecutablePath, "--resume " + ResumeArgs.Encode(info))
             {
                 UseShellExecute = true,
-                Verb = "runas",
+                Verb = elevateOnRelaunch ? "runas" : "",
             });
         }
         catch (Win32Exception)
