@@ -69,6 +69,13 @@ namespace Windows.Win32.Foundation
         internal readonly uint Value;
         internal COLORREF(uint value) => this.Value = value;
     }
+
+    [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.Windows.CsWin32", "0.3.371+aa9216f052.RR")]
+    internal partial struct LUID
+    {
+        internal uint LowPart;
+        internal int HighPart;
+    }
 }
 
 namespace Windows.Win32.Graphics.Gdi

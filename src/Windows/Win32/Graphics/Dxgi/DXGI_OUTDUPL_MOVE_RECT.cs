@@ -9,7 +9,7 @@ namespace Windows.Win32.Graphics.Dxgi
     [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.371+aa9216f052.RR")]
     internal struct DXGI_OUTDUPL_MOVE_RECT
     {
-        internal System.Drawing.Point SourcePoint;
+        internal global::System.Drawing.Point SourcePoint;
         internal RECT DestinationRect;
     }
 }

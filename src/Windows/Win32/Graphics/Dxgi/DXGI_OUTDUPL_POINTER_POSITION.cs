@@ -9,7 +9,7 @@ namespace Windows.Win32.Graphics.Dxgi
     [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.371+aa9216f052.RR")]
     internal struct DXGI_OUTDUPL_POINTER_POSITION
     {
-        internal System.Drawing.Point Position;
+        internal global::System.Drawing.Point Position;
         internal BOOL Visible;
     }
 }

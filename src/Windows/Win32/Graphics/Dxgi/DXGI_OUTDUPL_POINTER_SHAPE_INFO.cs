@@ -14,6 +14,6 @@ namespace Windows.Win32.Graphics.Dxgi
         internal uint Width;
         internal uint Height;
         internal uint Pitch;
-        internal System.Drawing.Point HotSpot;
+        internal global::System.Drawing.Point HotSpot;
     }
 }

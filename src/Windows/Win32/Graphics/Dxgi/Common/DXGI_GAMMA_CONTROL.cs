@@ -1,0 +1,13 @@
+using System.CodeDom.Compiler;
+using Windows.Win32.Foundation;
+using Windows.Win32.Graphics.Dxgi.Common;
+namespace Windows.Win32.Graphics.Dxgi.Common
+{
+    [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.371+aa9216f052.RR")]
+    internal struct DXGI_GAMMA_CONTROL
+    {
+        internal DXGI_RGB Scale;
+        internal DXGI_RGB Offset;
+        internal __DXGI_RGB_1025 GammaCurve;
+    }
+}

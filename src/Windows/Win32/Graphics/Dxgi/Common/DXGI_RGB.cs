@@ -1,0 +1,13 @@
+using System.CodeDom.Compiler;
+using Windows.Win32.Foundation;
+using Windows.Win32.Graphics.Dxgi.Common;
+namespace Windows.Win32.Graphics.Dxgi.Common
+{
+    [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.371+aa9216f052.RR")]
+    internal struct DXGI_RGB
+    {
+        internal float Red;
+        internal float Green;
+        internal float Blue;
+    }
+}

@@ -1,0 +1,15 @@
+using System.CodeDom.Compiler;
+using Windows.Win32.Foundation;
+using Windows.Win32.Graphics.Dxgi.Common;
+namespace Windows.Win32.Graphics.Dxgi
+{
+    [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.371+aa9216f052.RR")]
+    internal struct DXGI_FRAME_STATISTICS
+    {
+        internal uint PresentCount;
+        internal uint PresentRefreshCount;
+        internal uint SyncRefreshCount;
+        internal long SyncQPCTime;
+        internal long SyncGPUTime;
+    }
+}
