@@ -1,6 +1,6 @@
 /*
  * Hand-written stand-in for the CsWin32-generated Windows.Win32.PInvoke class: the user32,
- * kernel32 and shcore functions the code calls, with the friendly overloads it uses
+ * kernel32, shcore, dxgi and d3d11 functions the code calls, with the friendly overloads it uses
  * (System.Drawing.Point for POINT, string for PCWSTR). Under Mono these resolve through the
  * dllmap in RemoteAgent.exe.config to stubs/native/libwin32stub.so.
  */
@@ -52,5 +52,11 @@ namespace Windows.Win32
 
         [DllImport("user32.dll", ExactSpelling = true, SetLastError = true)]
         internal static extern BOOL SetWindowPos(HWND hWnd, HWND hWndInsertAfter, int X, int Y, int cx, int cy, UI.WindowsAndMessaging.SET_WINDOW_POS_FLAGS uFlags);
+
+        [DllImport("dxgi.dll", ExactSpelling = true)]
+        internal static extern unsafe HRESULT CreateDXGIFactory1(global::System.Guid* riid, out void* ppFactory);
+
+        [DllImport("d3d11.dll", ExactSpelling = true)]
+        internal static extern unsafe HRESULT D3D11CreateDevice([MarshalAs(UnmanagedType.Interface)] Graphics.Dxgi.IDXGIAdapter? pAdapter, Graphics.Direct3D.D3D_DRIVER_TYPE DriverType, nint Software, Graphics.Direct3D11.D3D11_CREATE_DEVICE_FLAG Flags, Graphics.Direct3D.D3D_FEATURE_LEVEL* pFeatureLevels, uint FeatureLevels, uint SDKVersion, Graphics.Direct3D11.ID3D11Device_unmanaged** ppDevice, Graphics.Direct3D.D3D_FEATURE_LEVEL* pFeatureLevel, Graphics.Direct3D11.ID3D11DeviceContext_unmanaged** ppImmediateContext);
     }
 }

@@ -2,7 +2,8 @@
  * Hand-written stand-ins for the CsWin32-generated Windows.Win32.Foundation types the code uses
  * (the generator package is not served here): HRESULT, BOOL, HWND, COLORREF, plus the HMONITOR
  * handle from Graphics.Gdi. Same shapes as the generated ones: one Value field, the conversions
- * callers use, and HRESULT's Succeeded/Failed/ThrowOnFailure and the codes the encoder tests.
+ * callers use, and HRESULT's Succeeded/Failed/ThrowOnFailure and the codes the encoder and the
+ * DXGI capturer test; LUID for the DXGI adapter descriptions.
  */
 namespace Windows.Win32.Foundation
 {
@@ -24,6 +25,7 @@ namespace Windows.Win32.Foundation
 
         internal static readonly HRESULT MF_E_TRANSFORM_NEED_MORE_INPUT = (HRESULT)unchecked((int)0xC00D6D72);
         internal static readonly HRESULT MF_E_TRANSFORM_STREAM_CHANGE = (HRESULT)unchecked((int)0xC00D6D61);
+        internal static readonly HRESULT DXGI_ERROR_WAIT_TIMEOUT = (HRESULT)unchecked((int)0x887A0027);
 
         /// <summary>Throws the exception Marshal maps this HRESULT to when it is a failure.</summary>
         internal HRESULT ThrowOnFailure(nint errorInfo = default)

@@ -1,0 +1,8 @@
+namespace Windows.Win32.Graphics.Direct3D
+{
+    [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.Windows.CsWin32", "0.3.371+aa9216f052.RR")]
+    internal enum D3D_FEATURE_LEVEL : int
+    {
+        D3D_FEATURE_LEVEL_11_0 = 45056,
+    }
+}
