@@ -6,9 +6,9 @@
  *   user32:  SendInput through XTest on $DISPLAY (absolute/virtual-desk moves, buttons, wheel as
  *            buttons 4/5 and 6/7, keys by scan code -> evdev X keycode), XSync before returning;
  *            GetCursorPos/SetCursorPos on the X pointer; WindowFromPoint = deepest mapped X window
- *            under the point; Set/GetForegroundWindow = X input focus; SetWindowPos moves, sizes
- *            and raises the form's top-level X window; SetWindowDisplayAffinity and
- *            SetLayeredWindowAttributes only succeed (Mono's forms own their X windows).
+ *            under the point; Set/GetForegroundWindow = X input focus; SetWindowDisplayAffinity,
+ *            SetLayeredWindowAttributes and SetWindowPos only succeed (Mono's forms own their X
+ *            windows).
  *   kernel32: AttachConsole succeeds (the console is inherited); CreateDirectoryW/MoveFileExW do
  *            the real file operation and leave the Win32 error code in errno, where Mono's
  *            Marshal.GetLastWin32Error reads it for SetLastError imports.
@@ -386,30 +386,9 @@ BOOL SetLayeredWindowAttributes(intptr_t hwnd, uint32_t key, uint8_t alpha, uint
     return hwnd ? 1 : fail(ERROR_INVALID_WINDOW_HANDLE);
 }
 
-#define SWP_NOSIZE 0x0001
-#define SWP_NOMOVE 0x0002
-/* Moves/sizes the top-level X window that holds hwnd (Mono's handle is the client window inside
- * its frame window) and raises it for HWND_TOPMOST; Mono follows the frame's ConfigureNotify. */
 BOOL SetWindowPos(intptr_t hwnd, intptr_t after, int32_t x, int32_t y, int32_t cx, int32_t cy, uint32_t flags) {
-    if (!hwnd) return fail(ERROR_INVALID_WINDOW_HANDLE);
-    Display *d = x_begin();
-    if (!d) return 1;
-    XErrorHandlerFn old = trap_begin();
-    Window w = (Window)hwnd, root, parent = None, *kids;
-    unsigned n;
-    while (XQueryTree(d, w, &root, &parent, &kids, &n)) {
-        if (kids) XFree(kids);
-        if (parent == root || parent == None) break;
-        w = parent;
-    }
-    if (!(flags & SWP_NOMOVE) && !(flags & SWP_NOSIZE)) XMoveResizeWindow(d, w, x, y, (unsigned)cx, (unsigned)cy);
-    else if (!(flags & SWP_NOMOVE)) XMoveWindow(d, w, x, y);
-    else if (!(flags & SWP_NOSIZE)) XResizeWindow(d, w, (unsigned)cx, (unsigned)cy);
-    if (after == -1) XRaiseWindow(d, w);
-    XSync(d, False);
-    int err = trap_end(d, old);
-    x_end();
-    return err ? fail(ERROR_INVALID_WINDOW_HANDLE) : 1;
+    (void)after; (void)x; (void)y; (void)cx; (void)cy; (void)flags;
+    return hwnd ? 1 : fail(ERROR_INVALID_WINDOW_HANDLE);
 }
 
 /* ---------------------------------------------------------------- kernel32 */
