@@ -1,7 +1,7 @@
 /*
  * The support job as MainForm drives it: AgentLink against the relay stand-in lists the
- * technicians, sends the request, starts the session on the stand-in's accept and streams the
- * Xvfb screen as H.264 that ffprobe reads at the monitor's size. The handoff as MainForm's
+ * technicians, sends the request, starts the session on the stand-in's accept, sends the cursor
+ * shape as PNG and streams the Xvfb screen as H.264 that ffprobe reads at the monitor's size. The handoff as MainForm's
  * relaunch does it: the resume payload through ResumeArgs brings a new link back into the same
  * session, which then carries chat and clipboard both ways.
  */
@@ -10,6 +10,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Clipboard = System.Windows.Forms.Clipboard;
 using RemoteSupport.Agent.Capture;
@@ -26,8 +27,10 @@ public class SupportJobTests
     {
         int port = 19000 + new Random().Next(1000);
         string video = Path.Combine(Path.GetTempPath(), "support" + port + ".h264");
+        string cursor = Path.ChangeExtension(video, ".png");
         var relay = Process.Start(new ProcessStartInfo("/usr/bin/python3",
-            "../../../../../stubs/relay/relay.py --port " + port + " --no-stdin --hb 0 --on-request accept --video " + video)
+            "../../../../../stubs/relay/relay.py --port " + port + " --no-stdin --hb 0 --on-request accept --video " + video
+            + " --cursor " + cursor)
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
         try
         {
@@ -53,11 +56,13 @@ public class SupportJobTests
             string info = probe.StandardOutput.ReadToEnd().Trim();
             probe.WaitForExit();
             Assert.Equal("h264," + m.Width + "," + m.Height, info);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(cursor).Take(4));
         }
         finally
         {
             relay.Kill();
             File.Delete(video);
+            File.Delete(cursor);
         }
     }
 

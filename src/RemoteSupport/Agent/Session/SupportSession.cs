@@ -1,7 +1,8 @@
 /*
  * Runs the capture side of one accepted support session on a relay connection. Start lists the
- * monitors (sent as a monitors message), streams the primary one through a ScreenStreamer and
- * starts a cursor thread that sends the cursor position relative to the shown monitor.
+ * monitors (sent as a monitors message), streams the primary one through a ScreenStreamer, sends
+ * the arrow cursor's shape (0x02, CursorBitmap) and starts a cursor thread that sends the cursor
+ * position relative to the shown monitor.
  * HandleMessage takes the technician's frames: quality (fps/kbps/original, kept for a later
  * streamer), keyframe, monitor (switch by id) and input (InputController). Stop ends the
  * streamer and cursor thread and lifts held input. A streamer fault is raised once as Faulted.
@@ -49,6 +50,8 @@ namespace RemoteSupport.Agent.Session
                 monitors = list;
                 StartStreamer(first);
             }
+            byte[] png = CursorBitmap.Shape(Cursors.Arrow, out _, out _);
+            conn.SendBinary(Protocol.EncodeCursorShape(Cursors.Arrow.HotSpot.X, Cursors.Arrow.HotSpot.Y, png));
             cursorThread = new Thread(CursorLoop) { IsBackground = true, Name = "Cursor" };
             cursorThread.Start();
         }
