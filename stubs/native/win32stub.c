@@ -4,7 +4,8 @@
  * with an X server (Xvfb). Not the real thing; RemoteAgent.exe.config maps those dll names to
  * this library (libwin32stub.so).
  *   user32:  SendInput through XTest on $DISPLAY (absolute/virtual-desk moves, buttons, wheel as
- *            buttons 4/5 and 6/7, keys by scan code -> evdev X keycode), XSync before returning;
+ *            buttons 4/5 and 6/7, keys by scan code -> evdev X keycode, not auto-repeated while
+ *            held), XSync before returning;
  *            GetCursorPos/SetCursorPos on the X pointer; WindowFromPoint = deepest mapped X window
  *            under the point; Set/GetForegroundWindow = X input focus; SetWindowDisplayAffinity,
  *            SetLayeredWindowAttributes and SetWindowPos only succeed (Mono's forms own their X
@@ -281,6 +282,10 @@ static int key(Display *d, const KEYBDINPUT *ki) {
         ? keycode_for_scan(ki->wScan & 0xFF, (ki->dwFlags & KEYEVENTF_EXTENDEDKEY) != 0)
         : keycode_for_vk(d, ki->wVk);
     if (!code) return 0;
+    /* SendInput's key-down gives one stroke: the X server must not auto-repeat it while held. */
+    XKeyboardControl kc = { .key = code, .auto_repeat_mode = (ki->dwFlags & KEYEVENTF_KEYUP)
+        ? AutoRepeatModeDefault : AutoRepeatModeOff };
+    XChangeKeyboardControl(d, KBKey | KBAutoRepeatMode, &kc);
     XTestFakeKeyEvent(d, (unsigned)code, !(ki->dwFlags & KEYEVENTF_KEYUP), CurrentTime);
     return 1;
 }
