@@ -1,10 +1,11 @@
 /*
- * Mirrors clipboard text between this desktop and the technician. The clipboard wants an STA
- * thread, so one background STA thread owns every clipboard call: it writes texts handed in by
- * SetText and polls the local clipboard, raising LocalTextChanged when the text differs from the
- * last one seen or written. Whatever was on the clipboard when the bridge started is taken as seen
- * and never sent, and a text written here is not echoed back. Texts over Protocol.MaxClipChars are
- * not sent.
+ * Mirrors clipboard text between this desktop and the technician. One background STA thread writes
+ * texts handed in by SetText and polls the local clipboard, raising LocalTextChanged when the text
+ * differs from the last one seen or written. While a window is open, each clipboard call runs on
+ * the UI thread: Mono's X11 driver answers a clipboard request through whichever thread pumps X
+ * events next, so a call beside the UI thread's loop can fail on the UI thread. Whatever was on the
+ * clipboard when the bridge started is taken as seen and never sent, and a text written here is not
+ * echoed back. Texts over Protocol.MaxClipChars are not sent.
  */
 using System;
 using System.Collections.Concurrent;
@@ -65,7 +66,7 @@ namespace RemoteSupport.Agent.Features {
 
         private static string Read() {
             try {
-                return Clipboard.ContainsText() ? Clipboard.GetText() : null;
+                return OnUiThread(() => Clipboard.ContainsText() ? Clipboard.GetText() : null);
             } catch (Exception) {
                 return null;
             }
@@ -73,11 +74,24 @@ namespace RemoteSupport.Agent.Features {
 
         private void Write(string text) {
             try {
-                if (text.Length == 0) Clipboard.Clear(); else Clipboard.SetText(text);
+                OnUiThread(() => {
+                    // A plain string, not SetText's DataObject: Mono marks the formats of a stored
+                    // DataObject serializable, and then fails to read any later copy from a program
+                    // that answers every format it is asked for.
+                    if (text.Length == 0) Clipboard.Clear(); else Clipboard.SetDataObject(text);
+                    return text;
+                });
                 last = text;
             } catch (Exception) {
                 // Another program holds the clipboard; the text is lost like any missed copy.
             }
+        }
+
+        // Without an open window this thread is the only one that pumps X events.
+        private static T OnUiThread<T>(Func<T> call) {
+            FormCollection forms = Application.OpenForms;
+            Form ui = forms.Count > 0 ? forms[0] : null;
+            return ui != null && ui.InvokeRequired ? (T)ui.Invoke(call) : call();
         }
     }
 }
