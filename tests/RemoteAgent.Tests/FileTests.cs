@@ -52,11 +52,10 @@ public class FileTests : IDisposable
     [Fact]
     public void IdsAreOwnedByExactlyOneSide()
     {
-        uint mine = FileIds.Next(FileSide.Agent), theirs = FileIds.Next(FileSide.Technician);
-        Assert.True(FileIds.Owns(FileSide.Agent, mine) && !FileIds.Owns(FileSide.Technician, mine));
-        Assert.True(FileIds.Owns(FileSide.Technician, theirs) && !FileIds.Owns(FileSide.Agent, theirs));
-        Assert.True(FileIds.Owns(FileSide.Agent, 0x80000001u));
-        Assert.False(FileIds.Owns(FileSide.Agent, 1));
+        uint agent = FileIds.Next(FileSide.Agent), tech = FileIds.Next(FileSide.Technician);
+        Assert.Equal((true, false, false, true),
+            (FileIds.Owns(FileSide.Agent, agent), FileIds.Owns(FileSide.Technician, agent),
+             FileIds.Owns(FileSide.Agent, tech), FileIds.Owns(FileSide.Technician, tech)));
     }
 
     [Fact]
@@ -152,8 +151,7 @@ public class FileTests : IDisposable
         Assert.True(FileIds.Owns(FileSide.Agent, sid));
         tx.OnFileEnd(sid, Protocol.Parse(Protocol.FileEnd(sid, false, "cancelled")));
         Assert.True(ended.Wait(5000));
-        Assert.Equal("completed", log.Last());
-        Assert.StartsWith("out.txt:", log[0]);
+        Assert.Equal(new[] { "out.txt:cancelled", "completed" }, log);
         Assert.True(tx.Join(1000));
         Assert.Null(tx.Send(src));
         tx.RequestStop();

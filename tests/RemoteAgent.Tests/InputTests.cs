@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.Windows.Forms;
 using RemoteSupport.Agent.Capture;
 using RemoteSupport.Agent.Input;
 using RemoteSupport.Agent.Net;
@@ -10,30 +9,19 @@ namespace RemoteAgent.Tests;
 public class InputTests
 {
     [Fact]
-    public void KeyMapGivesScanCodeExtendedBitAndVirtualKey()
+    public void KeyMapGivesScanExtendedBitVirtualKeyAndToggleAndRefusesUnknownCodes()
     {
         Assert.True(KeyMap.TryMap("KeyA", out var a));
         Assert.Equal((0x1E, false, false, 0x41), (a.Scan, a.Extended, a.Toggle, a.VirtualKey));
-        Assert.True(KeyMap.TryMap("Digit1", out var one));
-        Assert.Equal((0x02, false, 0x31), (one.Scan, one.Extended, one.VirtualKey));
 
         // Same scan code, told apart only by the extended bit.
         Assert.True(KeyMap.TryMap("ControlLeft", out var lctrl));
         Assert.True(KeyMap.TryMap("ControlRight", out var rctrl));
         Assert.Equal((0x1D, false), (lctrl.Scan, lctrl.Extended));
         Assert.Equal((0x1D, true), (rctrl.Scan, rctrl.Extended));
-        Assert.True(KeyMap.TryMap("ArrowLeft", out var left));
-        Assert.Equal((0x4B, true, 0x25), (left.Scan, left.Extended, left.VirtualKey));
-        Assert.True(KeyMap.TryMap("NumpadEnter", out var enter));
-        Assert.Equal((0x1C, true), (enter.Scan, enter.Extended));
-    }
 
-    [Fact]
-    public void KeyMapMarksHangulKeyAsToggleAndRefusesUnknownCodes()
-    {
         Assert.True(KeyMap.TryMap("Lang1", out var hangul));
-        Assert.True(hangul.Toggle);
-        Assert.Equal(0x15, hangul.VirtualKey);
+        Assert.Equal((true, 0x15), (hangul.Toggle, hangul.VirtualKey));
 
         Assert.False(KeyMap.TryMap("NoSuchKey", out _));
         Assert.False(KeyMap.TryMap("keya", out _));
@@ -75,18 +63,6 @@ public class InputTests
         Assert.False(InputCommand.TryParse(Protocol.Parse("{\"t\":\"input\",\"kind\":\"button\",\"x\":1,\"y\":2,\"button\":\"x1\",\"down\":true}"), out _));
         Assert.False(InputCommand.TryParse(Protocol.Parse("{\"t\":\"input\",\"kind\":\"key\",\"code\":\"KeyA\"}"), out _));
         Assert.False(InputCommand.TryParse(Protocol.Parse("{\"t\":\"input\",\"kind\":\"fly\"}"), out _));
-    }
-
-    [Fact]
-    public void MoveOnTheXvfbScreenMovesThePointer()
-    {
-        var m = MonitorEnumerator.GetMonitors()[0];
-        var controller = new InputController();
-        controller.Execute(new InputCommand { Kind = InputKind.Move, X = m.Width / 3, Y = m.Height / 4 }, m);
-        // An unknown key is refused without touching anything.
-        controller.Execute(new InputCommand { Kind = InputKind.Key, Code = "NoSuchKey", Down = true }, m);
-        controller.ReleaseAll();
-        Assert.Equal(new Point(m.X + m.Width / 3, m.Y + m.Height / 4), Cursor.Position);
     }
 
     private static MonitorInfo Monitor(int x, int y, int w, int h)

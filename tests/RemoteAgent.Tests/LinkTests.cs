@@ -11,47 +11,24 @@ namespace RemoteAgent.Tests
     public class LinkTests
     {
         [Fact]
-        public void AcceptOfPendingTechStartsSession()
+        public void AcceptIsJudgedAgainstConsentPendingAndCancelledRequest()
         {
             Assert.Equal(AcceptDecision.Start, AgentLinkRules.OnAccepted(false, 7, null, 7));
-        }
-
-        [Fact]
-        public void AcceptAfterConsentIsIgnored()
-        {
-            Assert.Equal(AcceptDecision.Ignore, AgentLinkRules.OnAccepted(true, 7, null, 7));
-        }
-
-        [Fact]
-        public void AcceptOfOtherTechIsAnError()
-        {
-            Assert.Equal(AcceptDecision.EndError, AgentLinkRules.OnAccepted(false, 7, null, 8));
+            Assert.Equal(AcceptDecision.Ignore, AgentLinkRules.OnAccepted(true, 7, null, 7));   // after consent
+            Assert.Equal(AcceptDecision.EndError, AgentLinkRules.OnAccepted(false, 7, null, 8));   // other tech
             // Nothing pending and nothing cancelled: an unsolicited accept.
             Assert.Equal(AcceptDecision.EndError, AgentLinkRules.OnAccepted(false, null, null, 8));
-        }
-
-        [Fact]
-        public void AcceptThatRacedCancelEndsAsCustomer()
-        {
+            // An accept that raced the cancel ends as the customer's; from another tech it is an error.
             Assert.Equal(AcceptDecision.EndCustomer, AgentLinkRules.OnAccepted(false, null, 7, 7));
             Assert.Equal(AcceptDecision.EndError, AgentLinkRules.OnAccepted(false, null, 7, 9));
         }
 
         [Fact]
-        public void RequestEndWithPendingRequestEndsIt()
+        public void RequestEndIsJudgedAgainstPendingRequestAndOutstandingCancels()
         {
             Assert.Equal(RequestEndDecision.End, AgentLinkRules.OnRequestEnd(true, 0, "declined"));
-        }
-
-        [Fact]
-        public void RequestEndWithoutPendingIsStale()
-        {
             Assert.Equal(RequestEndDecision.IgnoreStale, AgentLinkRules.OnRequestEnd(false, 0, "timeout"));
-        }
-
-        [Fact]
-        public void OutstandingCancelTakesOnlyCancelledReply()
-        {
+            // An outstanding cancel takes only a cancelled reply.
             Assert.Equal(RequestEndDecision.CancelReply, AgentLinkRules.OnRequestEnd(false, 1, "cancelled"));
             // A decline for the old request is stale even when a new one is pending.
             Assert.Equal(RequestEndDecision.IgnoreStale, AgentLinkRules.OnRequestEnd(true, 1, "declined"));
