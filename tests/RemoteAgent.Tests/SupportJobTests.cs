@@ -2,7 +2,7 @@
  * The support jobs as MainForm drives them: AgentLink against the relay stand-in, which plays the
  * relay and the technician. A request can be cancelled while it waits and a decline ends it; an
  * accepted request streams the screen as H.264 and sends the cursor shape, and follows the
- * technician's key-frame and monitor messages; input moves the pointer, presses the right
+ * technician's key-frame, monitor and quality messages; input moves the pointer, presses the right
  * button and keys until the session ends; files go both ways and a peer's cancel is reported; the
  * explorer's pull sends the file; a dropped socket reconnects into the same session, where chat
  * still flows both ways.
@@ -82,7 +82,7 @@ public class SupportJobTests : IDisposable
     }
 
     [Fact]
-    public void AcceptedSessionStreamsTheScreenAndFollowsKeyFrameAndMonitor()
+    public void AcceptedSessionStreamsTheScreenAndFollowsKeyFrameMonitorAndQuality()
     {
         string cursor = Path.Combine(dir, "cursor.png");
         using var relay = new Relay(Relay.RandomPort(), "--on-request accept --video " + Path.Combine(dir, "v.h264") + " --cursor " + cursor);
@@ -105,6 +105,12 @@ public class SupportJobTests : IDisposable
         relay.Send("monitor 1");
         Assert.Contains("\"active\":1", relay.WaitJson("\"t\":\"monitors\"", "\"active\":1"));
         relay.WaitLog("monitor 1 key=1");
+        // Monitor 1 is 2560 wide: scaled to 1920 until the technician asks for the original size.
+        relay.Send("quality 15 2000 1");
+        relay.WaitLog(2, "monitor 1 key=1");
+        string sizes = Relay.Run("ffprobe", "-v error -show_entries frame=width,height -of csv=p=0 " + Path.Combine(dir, "v.h264"));
+        Assert.Contains("1920,1080", sizes);
+        Assert.StartsWith("2560,1440", sizes.Split('\n').Last(l => l.Trim() != ""));
     }
 
     [Fact]
