@@ -11,11 +11,14 @@ namespace Windows.Win32
         /// <inheritdoc cref="Windows.Win32.Graphics.Direct3D11.ID3D11View.GetPrivateData(System.Guid*,System.UInt32*,System.Void*)" />
         internal static unsafe void GetPrivateData(this Windows.Win32.Graphics.Direct3D11.ID3D11View @this, in global::System.Guid guid, ref uint pDataSize, [global::System.Runtime.InteropServices.Optional] void* pData)
         {
-            // Pinning is needed because an in argument may refer to a field or array element on
-            // the managed heap, which the collector could move during the call.
-            fixed (global::System.Guid* guidLocal = &guid)
+            // Pinning is needed because an in or ref argument may refer to a field or array element
+            // on the managed heap, which the collector could move during the call.
+            fixed (uint* pDataSizeLocal = &pDataSize)
             {
-                @this.GetPrivateData(guidLocal, ref pDataSize, pData);
+                fixed (global::System.Guid* guidLocal = &guid)
+                {
+                    @this.GetPrivateData(guidLocal, pDataSizeLocal, pData);
+                }
             }
         }
 

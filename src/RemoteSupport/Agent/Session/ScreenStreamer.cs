@@ -192,7 +192,7 @@ namespace RemoteSupport.Agent.Session
             }
         }
 
-        public void Dispose() { Stop(); }
+        public void Dispose() { Stop(); stopEvent.Dispose(); }
 
         private void Wake()
         {
