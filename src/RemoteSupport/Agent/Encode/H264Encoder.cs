@@ -261,8 +261,8 @@ namespace RemoteSupport.Agent.Encode {
       var cleanPoint = PInvoke.MFSampleExtension_CleanPoint;
       var keyFrame = sample.GetUINT32(&cleanPoint, out var attr).Succeeded && attr != 0;
       var types = AnnexB.NalTypeMask(data);
-      bool key = keyFrame || AnnexB.Has(types, 5); // NAL 5 = IDR slice
-      if (key && !AnnexB.Has(types, 7)) { // keys without an SPS get the cached sequence header in front
+      bool key = keyFrame || AnnexB.Has(types, AnnexB.NalIdr);
+      if (key && !AnnexB.Has(types, AnnexB.NalSps)) { // keys without an SPS get the cached sequence header in front
         // The header may be null, in which case the key frame is returned as it came.
         var header = GetSequenceHeader();
         if (header != null) {

@@ -436,7 +436,7 @@ internal static class FsService {
             string full = FsPath.Combine(root, rel);
             // 259 characters is the Win32 MAX_PATH of 260 less the terminating null; longer paths
             // are skipped, not reported as an error.
-            if (full.Length > 259) continue;   // cannot exist as a direct path
+            if (full.Length > FsPath.MaxPath) continue;   // cannot exist as a direct path
             // File.Exists and Directory.Exists return false on error, which keeps a failed probe
             // out of the result instead of throwing.
             if (File.Exists(full) || Directory.Exists(full)) found.Add(rel);
@@ -480,7 +480,7 @@ internal static class FsService {
         if (FsPath.IsAllowed(path)) return;
         // Over-long but otherwise fine (e.g. a long rel appended to a root the
         // technician navigated through) surfaces as path_too_long.
-        throw new FsException(path != null && path.Length > 259 && FsPath.IsWellFormed(path)
+        throw new FsException(path != null && path.Length > FsPath.MaxPath && FsPath.IsWellFormed(path)
             ? FsException.PathTooLong : FsException.Invalid);
     }
 
@@ -490,7 +490,7 @@ internal static class FsService {
 
     private static void CheckLength(string path) {
         // Same 259-character MAX_PATH limit as in Existing, but thrown as path_too_long.
-        if (path.Length > 259) throw new FsException(FsException.PathTooLong);
+        if (path.Length > FsPath.MaxPath) throw new FsException(FsException.PathTooLong);
     }
 
     // Anything a body touches that is not already an FsException means the

@@ -596,18 +596,18 @@ namespace RemoteSupport.Agent.SelfTest
             // required.
             bool firstKey = first != null && first.KeyFrame;
             int firstMask = first == null ? 0 : AnnexB.NalTypeMask(first.Data);
-            bool hasSps = AnnexB.Has(firstMask, 7), hasPps = AnnexB.Has(firstMask, 8);
+            bool hasSps = AnnexB.Has(firstMask, AnnexB.NalSps), hasPps = AnnexB.Has(firstMask, AnnexB.NalPps);
             log.Info(string.Format(CultureInfo.InvariantCulture, "frames in {0}, out {1}, new captures {2}, keyframes {3}, bytes {4}, avg encode {5:F2} ms, access lost {6}",
                 encoded, outputs, newFrames, keyFrames, encodedBytes, encoded > 0 ? encodeMs / encoded : 0.0, accessLost));
             log.Info("first output: keyframe=" + firstKey + " sps=" + hasSps + " pps=" + hasPps +
-                     " idr=" + AnnexB.Has(firstMask, 5));
+                     " idr=" + AnnexB.Has(firstMask, AnnexB.NalIdr));
 
             int forcedMask = forced == null ? 0 : AnnexB.NalTypeMask(forced.Data);
             bool forcedOk = forced != null && forced.KeyFrame &&
-                            AnnexB.Has(forcedMask, 7) && AnnexB.Has(forcedMask, 8) && AnnexB.Has(forcedMask, 5);
+                            AnnexB.Has(forcedMask, AnnexB.NalSps) && AnnexB.Has(forcedMask, AnnexB.NalPps) && AnnexB.Has(forcedMask, AnnexB.NalIdr);
             log.Info("forced keyframe: " + (forced == null ? "no output" :
-                     "keyframe=" + forced.KeyFrame + " sps=" + AnnexB.Has(forcedMask, 7) +
-                     " pps=" + AnnexB.Has(forcedMask, 8) + " idr=" + AnnexB.Has(forcedMask, 5)));
+                     "keyframe=" + forced.KeyFrame + " sps=" + AnnexB.Has(forcedMask, AnnexB.NalSps) +
+                     " pps=" + AnnexB.Has(forcedMask, AnnexB.NalPps) + " idr=" + AnnexB.Has(forcedMask, AnnexB.NalIdr)));
             log.Info("wrote " + outPath);
 
             // The forced key frame must carry all three of SPS, PPS and IDR, and at least one

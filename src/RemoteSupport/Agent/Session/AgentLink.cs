@@ -428,7 +428,7 @@ namespace RemoteSupport.Agent.Session
         private int NextWaitMs()
         {
             if (state != LinkState.Reconnecting) return -1;
-            long deadline = lossStartMs + 30000L;
+            long deadline = lossStartMs + ReconnectPolicy.WindowMs;
             if (reconnectAtMs != null && reconnectAtMs.Value < deadline) deadline = reconnectAtMs.Value;
             return (int)Math.Max(0, Math.Min(int.MaxValue, deadline - clock.ElapsedMilliseconds));
         }
@@ -438,7 +438,7 @@ namespace RemoteSupport.Agent.Session
             long now = clock.ElapsedMilliseconds;
             if (state != LinkState.Reconnecting) return;
             // The window is checked before the redial time, so expiry wins when both are due.
-            if (now - lossStartMs >= 30000L)
+            if (now - lossStartMs >= ReconnectPolicy.WindowMs)
             {
                 EndLink("link_lost", null);
                 return;
@@ -613,7 +613,7 @@ namespace RemoteSupport.Agent.Session
                     string clipText = Str(msg, "text");
                     // Text longer than 1,000,000 characters is dropped rather than written to the
                     // local clipboard.
-                    if (cb != null && clipText != null && clipText.Length <= 1000000)
+                    if (cb != null && clipText != null && clipText.Length <= Protocol.MaxClipChars)
                     {
                         cb.SetText(clipText);
                     }
@@ -636,7 +636,7 @@ namespace RemoteSupport.Agent.Session
             if (!ReferenceEquals(c, conn)) return;  // stale socket: never touch the live session
             // Only frames whose first byte is 3 are treated as file chunks; empty frames and all
             // others are dropped.
-            if (data.Length == 0 || data[0] != 3) return;
+            if (data.Length == 0 || data[0] != FileChunk.Type) return;
             var receiver = fileReceiver;
             if (receiver != null) receiver.OnChunk(data);
         }
@@ -1143,7 +1143,7 @@ namespace RemoteSupport.Agent.Session
             if (IsShutdownRequested) return;
             // Example: loss at 10000 and now 34000 leave 6000 ms, so the dial timeout becomes
             // 5000; at 40000 nothing remains and the link ends.
-            long remaining = 30000L - (clock.ElapsedMilliseconds - lossStartMs);
+            long remaining = ReconnectPolicy.WindowMs - (clock.ElapsedMilliseconds - lossStartMs);
             if (remaining <= 0)
             {
                 EndLink("link_lost", null);

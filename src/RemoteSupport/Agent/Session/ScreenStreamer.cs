@@ -28,8 +28,7 @@ namespace RemoteSupport.Agent.Session
         /// </summary>
         const int AcquireTimeoutMs = 100;
         /// <summary>
-        /// Used both as the encode thread's bitrate-tick period and as the capture thread's delay
-        /// before it pushes a fallback GDI image after a start or capturer switch.
+        /// The encode thread's bitrate-tick period.
         /// </summary>
         const int TickMs = 500;
         const int RecreateBackoffMs = 200;
@@ -38,6 +37,10 @@ namespace RemoteSupport.Agent.Session
         /// </summary>
         const int MaxRecreateFailures = 3;
         const int DxgiRetryMs = 3000;
+        /// <summary>
+        /// The capture thread's delay before it pushes a fallback GDI image after a start or
+        /// capturer switch.
+        /// </summary>
         const int FirstFrameFallbackMs = 500;
         const int JoinTimeoutMs = 3000;
         /// <summary>
@@ -284,7 +287,7 @@ namespace RemoteSupport.Agent.Session
                         gotFrame = false;
                         lastFrameOrSwitch = clock.ElapsedMilliseconds;
                         nextDxgiRetry = clock.ElapsedMilliseconds + DxgiRetryMs;
-                        // Asks for one GDI still if the new capturer reports no change for TickMs.
+                        // Asks for one GDI still if the new capturer reports no change for FirstFrameFallbackMs.
                         refreshPending = true;
                     }
 
@@ -364,13 +367,13 @@ namespace RemoteSupport.Agent.Session
                         // Resets the failure window unless already secure, so failures separated
                         // by idle polls don't add up.
                         health.OnIdle();
-                        if (!hasPublished && (clock.ElapsedMilliseconds - lastFrameOrSwitch) >= TickMs)
+                        if (!hasPublished && (clock.ElapsedMilliseconds - lastFrameOrSwitch) >= FirstFrameFallbackMs)
                         {
                             // Sin imagen publicada todavía: imagen inicial por GDI
                             hasPublished = PublishOneGdiFrame();              // false => se reintenta en el próximo ciclo
                             nextDueMs = clock.Elapsed.TotalMilliseconds + periodMs;
                         }
-                        else if (refreshPending && (clock.ElapsedMilliseconds - lastFrameOrSwitch) >= TickMs)
+                        else if (refreshPending && (clock.ElapsedMilliseconds - lastFrameOrSwitch) >= FirstFrameFallbackMs)
                         {
                             refreshPending = !PublishOneGdiFrame();  // false => se reintenta en el próximo ciclo
                             nextDueMs = clock.Elapsed.TotalMilliseconds + periodMs;

@@ -7,6 +7,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using RemoteSupport.Agent.Net;
 using Windows.Win32;
 using Windows.Win32.Foundation;
 using Windows.Win32.UI.WindowsAndMessaging;
@@ -59,7 +60,7 @@ internal sealed class ChatForm : Form
         inputBox = new TextBox
         {
             Dock = DockStyle.Fill,
-            MaxLength = 2000,
+            MaxLength = Protocol.MaxChatChars,
             AccessibleName = "채팅 입력"
         };
         sendButton = new Button
