@@ -353,7 +353,7 @@ namespace RemoteSupport.Agent.Session
                         // 1066.7. A late frame at now 1200 gives max(1066.7, 1233.3) = 1233.3.
                         nextDueMs = Math.Max(nextDueMs + periodMs, now + periodMs / 2);
                         gotFrame = true;
-                        recoverableFailures = 0;       // v0.9.1: tras un frame real, un fallo futuro es recoverable de nuevo
+                        recoverableFailures = 0;       // tras un frame real, un fallo futuro es recoverable de nuevo
                         // The wall-clock timestamp is taken after the grab and travels with the
                         // converted frame to the encoder.
                         long timestampUs = Protocol.NowUnixMicros();
@@ -388,7 +388,7 @@ namespace RemoteSupport.Agent.Session
                     }
                     else
                     {
-                        // v0.9.1: recreate dentro del propio handler; salida solo si se para o llega fatal
+                        // recreate dentro del propio handler; salida solo si se para o llega fatal
                         if (!gotFrame) recoverableFailures++;
                         // Every failure feeds CaptureHealth, but the count rises only while no
                         // frame has come since the last (re)creation. For example, three frameless
@@ -622,7 +622,7 @@ namespace RemoteSupport.Agent.Session
                     if (f == null)
                     {
                         if (!keyReq || last == null) continue;
-                        // L2: re-emitir el último frame real
+                        // re-emitir el último frame real
                         f = last;
                         reEmit = true;
                     }
