@@ -27,8 +27,8 @@ namespace RemoteSupport.Agent.Capture {
       if (onBlack.Length < need || onWhite.Length < need) throw new ArgumentException("buffer smaller than width*height*4");
       var result = new byte[need];
       for (int i = 0; i < need; i += 4) {
-        int r0 = onBlack[i], g0 = onBlack[i + 1], b0 = onBlack[i + 2];
-        int r1 = onWhite[i], g1 = onWhite[i + 1], b1 = onWhite[i + 2];
+        int b0 = onBlack[i], g0 = onBlack[i + 1], r0 = onBlack[i + 2];
+        int b1 = onWhite[i], g1 = onWhite[i + 1], r1 = onWhite[i + 2];
         // A white render darker than the black one cannot come from a single composite, so such
         // pixels become opaque black.
         if (r1 < r0 || g1 < g0 || b1 < b0) { result[i + 3] = 255; continue; } // inconsistent pair
@@ -39,9 +39,9 @@ namespace RemoteSupport.Agent.Capture {
         // A spread of 764 or more reaches alpha 0, and the pixel stays all zero.
         if (alpha <= 0) continue; // fully transparent
         if (alpha > 255) alpha = 255;
-        result[i] = Unpremultiply(r0, alpha);
+        result[i] = Unpremultiply(b0, alpha);
         result[i + 1] = Unpremultiply(g0, alpha);
-        result[i + 2] = Unpremultiply(b0, alpha);
+        result[i + 2] = Unpremultiply(r0, alpha);
         result[i + 3] = (byte)alpha;
       }
       return result;

@@ -259,9 +259,9 @@ namespace RemoteSupport.Agent.Encode {
       // Key iff flagged clean point or the stream carries an IDR (the clean point attribute
       // is not guaranteed on every MFT).
       var cleanPoint = PInvoke.MFSampleExtension_CleanPoint;
-      var keyFrame = sample.GetUINT32(&cleanPoint, out var attr).Succeeded && attr != 0;
+      var isCleanPoint = sample.GetUINT32(&cleanPoint, out var attr).Succeeded && attr != 0;
       var types = AnnexB.NalTypeMask(data);
-      bool key = keyFrame || AnnexB.Has(types, AnnexB.NalIdr);
+      bool key = isCleanPoint || AnnexB.Has(types, AnnexB.NalIdr);
       if (key && !AnnexB.Has(types, AnnexB.NalSps)) { // keys without an SPS get the cached sequence header in front
         // The header may be null, in which case the key frame is returned as it came.
         var header = GetSequenceHeader();

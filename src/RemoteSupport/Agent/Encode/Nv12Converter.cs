@@ -84,7 +84,7 @@ namespace RemoteSupport.Agent.Encode {
         DstW = dstW, DstH = dstH, Copy = copy, Xo0 = xo0, Xo1 = xo1, Wx = wx };
       // dst stays pinned only while RunBand runs; the band spans 0 to dstH / 2, the number of
       // 2-row chroma pairs.
-      fixed (byte* dst2 = dst) { job.Dst = (IntPtr)dst2; RunBand(job, 0, dstH / 2); }
+      fixed (byte* dstPtr = dst) { job.Dst = (IntPtr)dstPtr; RunBand(job, 0, dstH / 2); }
     }
 
     // Copy path: gathers one source row into line, one 32 bit pixel per destination column.
@@ -128,10 +128,10 @@ namespace RemoteSupport.Agent.Encode {
       if (id0 == q0) r0 = slot0;
       else if (id1 == q0) r0 = slot1;
       else {
-        bool prev0 = id0 != q1; // refill the slot the other row does not need
-        r0 = prev0 ? slot0 : slot1;
+        bool fillSlot0 = id0 != q1; // refill the slot the other row does not need
+        r0 = fillSlot0 ? slot0 : slot1;
         HorizontalRow(src, srcStride, q0, xo0, xo1, wx, dstW, r0);
-        if (prev0) id0 = q0; else id1 = q0;
+        if (fillSlot0) id0 = q0; else id1 = q0;
       }
       uint* r1;
       // At the bottom clamp both taps are the same row, so one resampled row serves both.
@@ -140,10 +140,10 @@ namespace RemoteSupport.Agent.Encode {
       else if (id1 == q1) r1 = slot1;
       else {
         // The slot not holding r0 is refilled, so filling q1 never overwrites the row just chosen.
-        bool prev0 = r0 != slot0;
-        r1 = prev0 ? slot0 : slot1;
+        bool fillSlot0 = r0 != slot0;
+        r1 = fillSlot0 ? slot0 : slot1;
         HorizontalRow(src, srcStride, q1, xo0, xo1, wx, dstW, r1);
-        if (prev0) id0 = q1; else id1 = q1;
+        if (fillSlot0) id0 = q1; else id1 = q1;
       }
       uint* dst = (uint*)line;
       for (int x = 0; x < dstW; x++) {

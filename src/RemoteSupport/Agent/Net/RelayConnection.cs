@@ -162,15 +162,15 @@ namespace RemoteSupport.Agent.Net
                     msg.SetLength(0);
                     if (r.MessageType == WebSocketMessageType.Binary)
                     {
-                        var bin = BinaryReceived;
-                        if (bin != null) bin(data);
+                        var binaryHandler = BinaryReceived;
+                        if (binaryHandler != null) binaryHandler(data);
                         continue;
                     }
                     IDictionary<string, object> parsed;
                     try { parsed = Protocol.Parse(System.Text.Encoding.UTF8.GetString(data)); }
                     catch (FormatException) { continue; }
-                    var json = JsonReceived;
-                    if (json != null) json(parsed);
+                    var jsonHandler = JsonReceived;
+                    if (jsonHandler != null) jsonHandler(parsed);
                 }
             }
             catch (Exception)

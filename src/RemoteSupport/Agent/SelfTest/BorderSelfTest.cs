@@ -20,7 +20,7 @@ namespace RemoteSupport.Agent.SelfTest
     {
         public static int Run(SelfTestLog log, string dir)
         {
-            int monitors = MonitorEnumerator.GetMonitors().Length;
+            int monitorCount = MonitorEnumerator.GetMonitors().Length;
             bool pass;
             using (BorderOverlay overlay = BorderOverlay.ShowAll())
             {
@@ -51,10 +51,10 @@ namespace RemoteSupport.Agent.SelfTest
                 }
                 log.Info("wrote " + png);
 
-                pass = monitors > 0 && results.Count == monitors && results.Values.All(v => v);
+                pass = monitorCount > 0 && results.Count == monitorCount && results.Values.All(v => v);
                 if (!pass)
                 {
-                    log.Info("FAIL: border not shown on every monitor (" + results.Count(p => p.Value) + " of " + monitors + ")");
+                    log.Info("FAIL: border not shown on every monitor (" + results.Count(p => p.Value) + " of " + monitorCount + ")");
                 }
             }
             return pass ? 0 : 1;

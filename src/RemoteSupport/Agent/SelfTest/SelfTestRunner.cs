@@ -491,7 +491,7 @@ namespace RemoteSupport.Agent.SelfTest
                     double frameMs = 1000.0 / EncodeFps;
                     int total = seconds * EncodeFps;
                     var runWatch = Stopwatch.StartNew();
-                    var captureWatch = new Stopwatch();
+                    var encodeWatch = new Stopwatch();
                     for (int n = 0; n < total; n++)
                     {
                         double due = n * frameMs;
@@ -542,9 +542,9 @@ namespace RemoteSupport.Agent.SelfTest
 
                         // This stopwatch times only the Encode call; its total divided by the
                         // input count gives the average encode time logged below.
-                        captureWatch.Start();
+                        encodeWatch.Start();
                         IList<EncodedFrame> outs = encoder.Encode(nv12, Protocol.NowUnixMicros());
-                        captureWatch.Stop();
+                        encodeWatch.Stop();
                         encoded++;
 
                         // first records the first output of the whole run; forced is taken only
@@ -575,7 +575,7 @@ namespace RemoteSupport.Agent.SelfTest
                             LogMemory(log, "after 1 s");
                         }
                     }
-                    encodeMs = captureWatch.Elapsed.TotalMilliseconds;
+                    encodeMs = encodeWatch.Elapsed.TotalMilliseconds;
                     log.Info(string.Format(CultureInfo.InvariantCulture, "elapsed {0:F0} ms",
                         runWatch.Elapsed.TotalMilliseconds));
                     LogMemory(log, "end");

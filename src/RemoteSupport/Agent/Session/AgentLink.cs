@@ -1044,7 +1044,7 @@ namespace RemoteSupport.Agent.Session
             // exists.
             fs.Completed += (id, reason) =>
             {
-                var helper = pendingSendNotice; pendingSendNotice = null;
+                var notice = pendingSendNotice; pendingSendNotice = null;
                 bool ownsPull;
                 lock (pullLock)
                 {
@@ -1054,9 +1054,9 @@ namespace RemoteSupport.Agent.Session
                     if (ReferenceEquals(pullSender, fs) && pullId == id) pullSender = null;
                 }
                 if (ownsPull) { fsHost.OnPullCompleted(id); return; }
-                if (helper == null) return;
-                if (helper.Reason != null) RaiseFileFailed(true, helper.Name, helper.Reason);
-                else { var h = FileSent; if (h != null) h(helper.Name); }
+                if (notice == null) return;
+                if (notice.Reason != null) RaiseFileFailed(true, notice.Name, notice.Reason);
+                else { var h = FileSent; if (h != null) h(notice.Name); }
             };
             // The features are published only after all handlers are attached and the receiver has
             // started, so readers never see a half-wired pair.

@@ -291,11 +291,11 @@ namespace RemoteSupport.Agent.Session
                         refreshPending = true;
                     }
 
-                    bool skipById;
+                    bool skipCapture;
                     // Decided from the bytes still queued on the connection. A skip pushes the
                     // schedule one period later without grabbing a frame.
-                    lock (rateLock) { skipById = bitrate.ShouldSkipCapture(conn.QueuedBytes); }
-                    if (skipById)
+                    lock (rateLock) { skipCapture = bitrate.ShouldSkipCapture(conn.QueuedBytes); }
+                    if (skipCapture)
                     {
                         nextDueMs = clock.Elapsed.TotalMilliseconds + periodMs;
                         continue;
