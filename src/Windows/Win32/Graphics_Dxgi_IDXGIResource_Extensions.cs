@@ -100,7 +100,7 @@ namespace Windows.Win32
         {
             HANDLE pSharedHandle2;
             @this.GetSharedHandle(&pSharedHandle2);
-            pSharedHandle = new SafeFileHandle((IntPtr)pSharedHandle2.Value, true);
+            pSharedHandle = new SafeFileHandle(pSharedHandle2.Value, true);
         }
 
         internal static unsafe void GetUsage(this Windows.Win32.Graphics.Dxgi.IDXGIResource @this, out DXGI_USAGE pUsage)

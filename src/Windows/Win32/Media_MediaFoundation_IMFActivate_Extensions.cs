@@ -284,7 +284,7 @@ namespace Windows.Win32
             fixed (char* wszValue2 = wszValue)
             fixed (global::System.Guid* guidKey2 = &guidKey)
             {
-                @this.SetString(guidKey2, (PCWSTR)wszValue2);
+                @this.SetString(guidKey2, wszValue2);
             }
         }
 

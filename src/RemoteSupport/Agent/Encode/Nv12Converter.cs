@@ -52,7 +52,7 @@ namespace RemoteSupport.Agent.Encode {
       // This check also rejects negative strides.
       if (srcStride < srcW * 4) throw new ArgumentException("srcStride is smaller than srcW*4", "srcStride");
       // long arithmetic keeps large sizes from overflowing before the comparison.
-      if (dst == null || dst.Length < (long)dstW * (long)dstH * 3 / 2)
+      if (dst == null || dst.Length < (long)dstW * dstH * 3 / 2)
         throw new ArgumentException("dst is too short", "dst");
     }
 

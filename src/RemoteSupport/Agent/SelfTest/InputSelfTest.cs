@@ -498,7 +498,7 @@ namespace RemoteSupport.Agent.SelfTest
             // and the point is checked again. A second mismatch throws instead of injecting.
             PInvoke.SetForegroundWindow((HWND)form.Handle);
             Pump(100);
-            nint reached = (nint)PInvoke.WindowFromPoint(screen);
+            nint reached = PInvoke.WindowFromPoint(screen);
             if (reached == form.Handle)
             {
                 return;
@@ -524,7 +524,7 @@ namespace RemoteSupport.Agent.SelfTest
 
             PInvoke.SetForegroundWindow((HWND)form.Handle);
             Pump(100);
-            nint foreground = (nint)PInvoke.GetForegroundWindow();
+            nint foreground = PInvoke.GetForegroundWindow();
             if (foreground == form.Handle)
             {
                 return;

@@ -429,10 +429,9 @@ namespace RemoteSupport.Agent.Session
                 MonitorInfo refreshed = RefreshMonitor();
                 try
                 {
-                    IScreenCapturer created = failures >= MaxRecreateFailures
+                    return failures >= MaxRecreateFailures
                         ? CapturerFactory.CreateGdi(refreshed)
                         : CapturerFactory.Create(refreshed);
-                    return created;
                 }
                 catch (Exception) { failures++; ReportFailure(); continue; }
             }

@@ -34,8 +34,7 @@ namespace Windows.Win32
                 {
                     MFT_REGISTER_TYPE_INFO pInputTypeLocal = pInputType ?? default(MFT_REGISTER_TYPE_INFO);
                     MFT_REGISTER_TYPE_INFO pOutputTypeLocal = pOutputType ?? default(MFT_REGISTER_TYPE_INFO);
-                    HRESULT __result = PInvoke.MFTEnumEx(guidCategory, Flags, pInputType.HasValue ? &pInputTypeLocal : null, pOutputType.HasValue ? &pOutputTypeLocal : null, pppMFTActivateLocal, pnumMFTActivateLocal);
-                    return __result;
+                    return PInvoke.MFTEnumEx(guidCategory, Flags, pInputType.HasValue ? &pInputTypeLocal : null, pOutputType.HasValue ? &pOutputTypeLocal : null, pppMFTActivateLocal, pnumMFTActivateLocal);
                 }
             }
         }
