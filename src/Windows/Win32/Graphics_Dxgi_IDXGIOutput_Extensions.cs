@@ -23,17 +23,17 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetPrivateData(this Windows.Win32.Graphics.Dxgi.IDXGIOutput @this, in global::System.Guid Name, uint DataSize, void* pData)
         {
-            fixed (global::System.Guid* Name2 = &Name)
+            fixed (global::System.Guid* NameLocal = &Name)
             {
-                @this.SetPrivateData(Name2, DataSize, pData);
+                @this.SetPrivateData(NameLocal, DataSize, pData);
             }
         }
 
         internal static unsafe void SetPrivateDataInterface(this Windows.Win32.Graphics.Dxgi.IDXGIOutput @this, in global::System.Guid Name, [global::System.Runtime.InteropServices.Optional] object pUnknown)
         {
-            fixed (global::System.Guid* Name2 = &Name)
+            fixed (global::System.Guid* NameLocal = &Name)
             {
-                @this.SetPrivateDataInterface(Name2, pUnknown);
+                @this.SetPrivateDataInterface(NameLocal, pUnknown);
             }
         }
 
@@ -43,9 +43,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetPrivateData(this Windows.Win32.Graphics.Dxgi.IDXGIOutput @this, in global::System.Guid Name, ref uint pDataSize, void* pData)
         {
-            fixed (global::System.Guid* Name2 = &Name)
+            fixed (global::System.Guid* NameLocal = &Name)
             {
-                @this.GetPrivateData(Name2, ref pDataSize, pData);
+                @this.GetPrivateData(NameLocal, ref pDataSize, pData);
             }
         }
 
@@ -57,22 +57,22 @@ namespace Windows.Win32
         [OverloadResolutionPriority(1)]
         internal static unsafe void GetParent<T>(this Windows.Win32.Graphics.Dxgi.IDXGIOutput @this, out T ppParent) where T : class
         {
-            void* ppParent2 = default;
+            void* ppParentLocal = default;
             try
             {
-                global::System.Guid PwszObjectName = typeof(T).GUID;
-                @this.GetParent(&PwszObjectName, out ppParent2);
+                global::System.Guid riid = typeof(T).GUID;
+                @this.GetParent(&riid, out ppParentLocal);
                 // A null pointer gives a null result. Otherwise GetObjectForIUnknown returns a
                 // runtime wrapper that holds its own reference, and a wrong T fails at this cast.
-                ppParent = ppParent2 == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppParent2);
+                ppParent = ppParentLocal == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppParentLocal);
             }
             finally
             {
                 // The reference returned by the native call is released whether wrapping succeeded
                 // or threw, which leaves the wrapper as the caller's only owner.
-                if (ppParent2 != null)
+                if (ppParentLocal != null)
                 {
-                    Marshal.Release((nint)ppParent2);
+                    Marshal.Release((nint)ppParentLocal);
                 }
             }
         }
@@ -83,18 +83,18 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void FindClosestMatchingMode(this Windows.Win32.Graphics.Dxgi.IDXGIOutput @this, in DXGI_MODE_DESC pModeToMatch, out DXGI_MODE_DESC pClosestMatch, [global::System.Runtime.InteropServices.Optional] object pConcernedDevice)
         {
-            fixed (DXGI_MODE_DESC* pClosestMatch2 = &pClosestMatch)
-            fixed (DXGI_MODE_DESC* pModeToMatch2 = &pModeToMatch)
+            fixed (DXGI_MODE_DESC* pClosestMatchLocal = &pClosestMatch)
+            fixed (DXGI_MODE_DESC* pModeToMatchLocal = &pModeToMatch)
             {
-                @this.FindClosestMatchingMode(pModeToMatch2, pClosestMatch2, pConcernedDevice);
+                @this.FindClosestMatchingMode(pModeToMatchLocal, pClosestMatchLocal, pConcernedDevice);
             }
         }
 
         internal static unsafe void GetGammaControlCapabilities(this Windows.Win32.Graphics.Dxgi.IDXGIOutput @this, out DXGI_GAMMA_CONTROL_CAPABILITIES pGammaCaps)
         {
-            fixed (DXGI_GAMMA_CONTROL_CAPABILITIES* pGammaCaps2 = &pGammaCaps)
+            fixed (DXGI_GAMMA_CONTROL_CAPABILITIES* pGammaCapsLocal = &pGammaCaps)
             {
-                @this.GetGammaControlCapabilities(pGammaCaps2);
+                @this.GetGammaControlCapabilities(pGammaCapsLocal);
             }
         }
 
@@ -104,17 +104,17 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetGammaControl(this Windows.Win32.Graphics.Dxgi.IDXGIOutput @this, in DXGI_GAMMA_CONTROL pArray)
         {
-            fixed (DXGI_GAMMA_CONTROL* pArray2 = &pArray)
+            fixed (DXGI_GAMMA_CONTROL* pArrayLocal = &pArray)
             {
-                @this.SetGammaControl(pArray2);
+                @this.SetGammaControl(pArrayLocal);
             }
         }
 
         internal static unsafe void GetGammaControl(this Windows.Win32.Graphics.Dxgi.IDXGIOutput @this, out DXGI_GAMMA_CONTROL pArray)
         {
-            fixed (DXGI_GAMMA_CONTROL* pArray2 = &pArray)
+            fixed (DXGI_GAMMA_CONTROL* pArrayLocal = &pArray)
             {
-                @this.GetGammaControl(pArray2);
+                @this.GetGammaControl(pArrayLocal);
             }
         }
 
@@ -123,9 +123,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetFrameStatistics(this Windows.Win32.Graphics.Dxgi.IDXGIOutput @this, out DXGI_FRAME_STATISTICS pStats)
         {
-            fixed (DXGI_FRAME_STATISTICS* pStats2 = &pStats)
+            fixed (DXGI_FRAME_STATISTICS* pStatsLocal = &pStats)
             {
-                @this.GetFrameStatistics(pStats2);
+                @this.GetFrameStatistics(pStatsLocal);
             }
         }
     }

@@ -20,25 +20,25 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetPrivateData(this Windows.Win32.Graphics.Dxgi.IDXGISurface @this, in global::System.Guid Name, uint DataSize, void* pData)
         {
-            fixed (global::System.Guid* Name2 = &Name)
+            fixed (global::System.Guid* NameLocal = &Name)
             {
-                @this.SetPrivateData(Name2, DataSize, pData);
+                @this.SetPrivateData(NameLocal, DataSize, pData);
             }
         }
 
         internal static unsafe void SetPrivateDataInterface(this Windows.Win32.Graphics.Dxgi.IDXGISurface @this, in global::System.Guid Name, [global::System.Runtime.InteropServices.Optional] object pUnknown)
         {
-            fixed (global::System.Guid* Name2 = &Name)
+            fixed (global::System.Guid* NameLocal = &Name)
             {
-                @this.SetPrivateDataInterface(Name2, pUnknown);
+                @this.SetPrivateDataInterface(NameLocal, pUnknown);
             }
         }
 
         internal static unsafe void GetPrivateData(this Windows.Win32.Graphics.Dxgi.IDXGISurface @this, in global::System.Guid Name, ref uint pDataSize, void* pData)
         {
-            fixed (global::System.Guid* Name2 = &Name)
+            fixed (global::System.Guid* NameLocal = &Name)
             {
-                @this.GetPrivateData(Name2, ref pDataSize, pData);
+                @this.GetPrivateData(NameLocal, ref pDataSize, pData);
             }
         }
 
@@ -49,18 +49,18 @@ namespace Windows.Win32
         [OverloadResolutionPriority(1)]
         internal static unsafe void GetParent<T>(this Windows.Win32.Graphics.Dxgi.IDXGISurface @this, out T ppParent) where T : class
         {
-            void* ppParent2 = default;
+            void* ppParentLocal = default;
             try
             {
-                global::System.Guid PwszObjectName = typeof(T).GUID;
-                @this.GetParent(&PwszObjectName, out ppParent2);
-                ppParent = ppParent2 == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppParent2);
+                global::System.Guid riid = typeof(T).GUID;
+                @this.GetParent(&riid, out ppParentLocal);
+                ppParent = ppParentLocal == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppParentLocal);
             }
             finally
             {
-                if (ppParent2 != null)
+                if (ppParentLocal != null)
                 {
-                    Marshal.Release((nint)ppParent2);
+                    Marshal.Release((nint)ppParentLocal);
                 }
             }
         }
@@ -72,18 +72,18 @@ namespace Windows.Win32
         [OverloadResolutionPriority(1)]
         internal static unsafe void GetDevice<T>(this Windows.Win32.Graphics.Dxgi.IDXGISurface @this, out T ppDevice) where T : class
         {
-            void* ppDevice2 = default;
+            void* ppDeviceLocal = default;
             try
             {
-                global::System.Guid PwszObjectName = typeof(T).GUID;
-                @this.GetDevice(&PwszObjectName, out ppDevice2);
-                ppDevice = ppDevice2 == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppDevice2);
+                global::System.Guid riid = typeof(T).GUID;
+                @this.GetDevice(&riid, out ppDeviceLocal);
+                ppDevice = ppDeviceLocal == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppDeviceLocal);
             }
             finally
             {
-                if (ppDevice2 != null)
+                if (ppDeviceLocal != null)
                 {
-                    Marshal.Release((nint)ppDevice2);
+                    Marshal.Release((nint)ppDeviceLocal);
                 }
             }
         }
@@ -95,9 +95,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void Map(this Windows.Win32.Graphics.Dxgi.IDXGISurface @this, out DXGI_MAPPED_RECT pLockedRect, DXGI_MAP_FLAGS MapFlags)
         {
-            fixed (DXGI_MAPPED_RECT* pLockedRect2 = &pLockedRect)
+            fixed (DXGI_MAPPED_RECT* pLockedRectLocal = &pLockedRect)
             {
-                @this.Map(pLockedRect2, MapFlags);
+                @this.Map(pLockedRectLocal, MapFlags);
             }
         }
     }

@@ -22,17 +22,17 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetPrivateData(this Windows.Win32.Graphics.Dxgi.IDXGISwapChain @this, in global::System.Guid Name, uint DataSize, void* pData)
         {
-            fixed (global::System.Guid* Name2 = &Name)
+            fixed (global::System.Guid* NameLocal = &Name)
             {
-                @this.SetPrivateData(Name2, DataSize, pData);
+                @this.SetPrivateData(NameLocal, DataSize, pData);
             }
         }
 
         internal static unsafe void SetPrivateDataInterface(this Windows.Win32.Graphics.Dxgi.IDXGISwapChain @this, in global::System.Guid Name, [global::System.Runtime.InteropServices.Optional] object pUnknown)
         {
-            fixed (global::System.Guid* Name2 = &Name)
+            fixed (global::System.Guid* NameLocal = &Name)
             {
-                @this.SetPrivateDataInterface(Name2, pUnknown);
+                @this.SetPrivateDataInterface(NameLocal, pUnknown);
             }
         }
 
@@ -41,9 +41,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetPrivateData(this Windows.Win32.Graphics.Dxgi.IDXGISwapChain @this, in global::System.Guid Name, ref uint pDataSize, void* pData)
         {
-            fixed (global::System.Guid* Name2 = &Name)
+            fixed (global::System.Guid* NameLocal = &Name)
             {
-                @this.GetPrivateData(Name2, ref pDataSize, pData);
+                @this.GetPrivateData(NameLocal, ref pDataSize, pData);
             }
         }
 
@@ -54,18 +54,18 @@ namespace Windows.Win32
         [OverloadResolutionPriority(1)]
         internal static unsafe void GetParent<T>(this Windows.Win32.Graphics.Dxgi.IDXGISwapChain @this, out T ppParent) where T : class
         {
-            void* ppParent2 = default;
+            void* ppParentLocal = default;
             try
             {
-                global::System.Guid PwszObjectName = typeof(T).GUID;
-                @this.GetParent(&PwszObjectName, out ppParent2);
-                ppParent = ppParent2 == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppParent2);
+                global::System.Guid riid = typeof(T).GUID;
+                @this.GetParent(&riid, out ppParentLocal);
+                ppParent = ppParentLocal == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppParentLocal);
             }
             finally
             {
-                if (ppParent2 != null)
+                if (ppParentLocal != null)
                 {
-                    Marshal.Release((nint)ppParent2);
+                    Marshal.Release((nint)ppParentLocal);
                 }
             }
         }
@@ -76,18 +76,18 @@ namespace Windows.Win32
         [OverloadResolutionPriority(1)]
         internal static unsafe void GetDevice<T>(this Windows.Win32.Graphics.Dxgi.IDXGISwapChain @this, out T ppDevice) where T : class
         {
-            void* ppDevice2 = default;
+            void* ppDeviceLocal = default;
             try
             {
-                global::System.Guid PwszObjectName = typeof(T).GUID;
-                @this.GetDevice(&PwszObjectName, out ppDevice2);
-                ppDevice = ppDevice2 == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppDevice2);
+                global::System.Guid riid = typeof(T).GUID;
+                @this.GetDevice(&riid, out ppDeviceLocal);
+                ppDevice = ppDeviceLocal == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppDeviceLocal);
             }
             finally
             {
-                if (ppDevice2 != null)
+                if (ppDeviceLocal != null)
                 {
-                    Marshal.Release((nint)ppDevice2);
+                    Marshal.Release((nint)ppDeviceLocal);
                 }
             }
         }
@@ -99,22 +99,22 @@ namespace Windows.Win32
         [OverloadResolutionPriority(1)]
         internal static unsafe void GetBuffer<T>(this Windows.Win32.Graphics.Dxgi.IDXGISwapChain @this, uint Buffer, out T ppSurface) where T : class
         {
-            void* ppSurface2 = default;
+            void* ppSurfaceLocal = default;
             try
             {
-                global::System.Guid PwszObjectName = typeof(T).GUID;
-                @this.GetBuffer(Buffer, &PwszObjectName, out ppSurface2);
+                global::System.Guid riid = typeof(T).GUID;
+                @this.GetBuffer(Buffer, &riid, out ppSurfaceLocal);
                 // A null pointer yields null. A non-null pointer becomes a wrapper holding its own
                 // reference, and an unsuitable T throws here.
-                ppSurface = ppSurface2 == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppSurface2);
+                ppSurface = ppSurfaceLocal == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppSurfaceLocal);
             }
             finally
             {
                 // Runs even when the cast throws, so the reference the native call handed out is
                 // never left unreleased.
-                if (ppSurface2 != null)
+                if (ppSurfaceLocal != null)
                 {
-                    Marshal.Release((nint)ppSurface2);
+                    Marshal.Release((nint)ppSurfaceLocal);
                 }
             }
         }
@@ -125,9 +125,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void ResizeTarget(this Windows.Win32.Graphics.Dxgi.IDXGISwapChain @this, in DXGI_MODE_DESC pNewTargetParameters)
         {
-            fixed (DXGI_MODE_DESC* pNewTargetParameters2 = &pNewTargetParameters)
+            fixed (DXGI_MODE_DESC* pNewTargetParametersLocal = &pNewTargetParameters)
             {
-                @this.ResizeTarget(pNewTargetParameters2);
+                @this.ResizeTarget(pNewTargetParametersLocal);
             }
         }
 
@@ -136,9 +136,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetFrameStatistics(this Windows.Win32.Graphics.Dxgi.IDXGISwapChain @this, out DXGI_FRAME_STATISTICS pStats)
         {
-            fixed (DXGI_FRAME_STATISTICS* pStats2 = &pStats)
+            fixed (DXGI_FRAME_STATISTICS* pStatsLocal = &pStats)
             {
-                @this.GetFrameStatistics(pStats2);
+                @this.GetFrameStatistics(pStatsLocal);
             }
         }
     }

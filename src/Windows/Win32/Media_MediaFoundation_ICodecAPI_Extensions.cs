@@ -25,9 +25,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void IsSupported(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, in global::System.Guid Api)
         {
-            fixed (global::System.Guid* Api2 = &Api)
+            fixed (global::System.Guid* ApiLocal = &Api)
             {
-                @this.IsSupported(Api2);
+                @this.IsSupported(ApiLocal);
             }
         }
 
@@ -37,9 +37,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe HRESULT IsModifiable(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, in global::System.Guid Api)
         {
-            fixed (global::System.Guid* Api2 = &Api)
+            fixed (global::System.Guid* ApiLocal = &Api)
             {
-                return @this.IsModifiable(Api2);
+                return @this.IsModifiable(ApiLocal);
             }
         }
 
@@ -49,9 +49,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetParameterRange(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, in global::System.Guid Api, out object ValueMin, out object ValueMax, out object SteppingDelta)
         {
-            fixed (global::System.Guid* Api2 = &Api)
+            fixed (global::System.Guid* ApiLocal = &Api)
             {
-                @this.GetParameterRange(Api2, out ValueMin, out ValueMax, out SteppingDelta);
+                @this.GetParameterRange(ApiLocal, out ValueMin, out ValueMax, out SteppingDelta);
             }
         }
 
@@ -61,25 +61,25 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetParameterValues(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, in global::System.Guid Api, out VARIANT_unmanaged* Values, out uint ValuesCount)
         {
-            fixed (global::System.Guid* Api2 = &Api)
+            fixed (global::System.Guid* ApiLocal = &Api)
             {
-                @this.GetParameterValues(Api2, out Values, out ValuesCount);
+                @this.GetParameterValues(ApiLocal, out Values, out ValuesCount);
             }
         }
 
         internal static unsafe void GetDefaultValue(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, in global::System.Guid Api, out object Value)
         {
-            fixed (global::System.Guid* Api2 = &Api)
+            fixed (global::System.Guid* ApiLocal = &Api)
             {
-                @this.GetDefaultValue(Api2, out Value);
+                @this.GetDefaultValue(ApiLocal, out Value);
             }
         }
 
         internal static unsafe void GetValue(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, in global::System.Guid Api, out object Value)
         {
-            fixed (global::System.Guid* Api2 = &Api)
+            fixed (global::System.Guid* ApiLocal = &Api)
             {
-                @this.GetValue(Api2, out Value);
+                @this.GetValue(ApiLocal, out Value);
             }
         }
 
@@ -88,9 +88,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetValue(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, in global::System.Guid Api, in object Value)
         {
-            fixed (global::System.Guid* Api2 = &Api)
+            fixed (global::System.Guid* ApiLocal = &Api)
             {
-                @this.SetValue(Api2, Value);
+                @this.SetValue(ApiLocal, Value);
             }
         }
 
@@ -100,17 +100,17 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void RegisterForEvent(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, in global::System.Guid Api, nint userData)
         {
-            fixed (global::System.Guid* Api2 = &Api)
+            fixed (global::System.Guid* ApiLocal = &Api)
             {
-                @this.RegisterForEvent(Api2, userData);
+                @this.RegisterForEvent(ApiLocal, userData);
             }
         }
 
         internal static unsafe void UnregisterForEvent(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, in global::System.Guid Api)
         {
-            fixed (global::System.Guid* Api2 = &Api)
+            fixed (global::System.Guid* ApiLocal = &Api)
             {
-                @this.UnregisterForEvent(Api2);
+                @this.UnregisterForEvent(ApiLocal);
             }
         }
 
@@ -121,10 +121,10 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetValueWithNotify(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, in global::System.Guid Api, in object Value, out Guid* ChangedParam, out uint ChangedParamCount)
         {
-            fixed (Guid** ChangedParam2 = &ChangedParam)
-            fixed (global::System.Guid* Api2 = &Api)
+            fixed (Guid** ChangedParamLocal = &ChangedParam)
+            fixed (global::System.Guid* ApiLocal = &Api)
             {
-                @this.SetValueWithNotify(Api2, Value, ChangedParam2, out ChangedParamCount);
+                @this.SetValueWithNotify(ApiLocal, Value, ChangedParamLocal, out ChangedParamCount);
             }
         }
 
@@ -134,9 +134,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetAllDefaultsWithNotify(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, out Guid* ChangedParam, out uint ChangedParamCount)
         {
-            fixed (Guid** ChangedParam2 = &ChangedParam)
+            fixed (Guid** ChangedParamLocal = &ChangedParam)
             {
-                @this.SetAllDefaultsWithNotify(ChangedParam2, out ChangedParamCount);
+                @this.SetAllDefaultsWithNotify(ChangedParamLocal, out ChangedParamCount);
             }
         }
 
@@ -146,9 +146,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetAllSettingsWithNotify(this Windows.Win32.Media.MediaFoundation.ICodecAPI @this, Windows.Win32.System.Com.IStream __MIDL__ICodecAPI0002, out Guid* ChangedParam, out uint ChangedParamCount)
         {
-            fixed (Guid** ChangedParam2 = &ChangedParam)
+            fixed (Guid** ChangedParamLocal = &ChangedParam)
             {
-                @this.SetAllSettingsWithNotify(__MIDL__ICodecAPI0002, ChangedParam2, out ChangedParamCount);
+                @this.SetAllSettingsWithNotify(__MIDL__ICodecAPI0002, ChangedParamLocal, out ChangedParamCount);
             }
         }
     }

@@ -28,9 +28,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetItem(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, [global::System.Runtime.InteropServices.Optional] PROPVARIANT_unmanaged* pValue)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetItem(guidKey2, pValue);
+                @this.GetItem(guidKeyLocal, pValue);
             }
         }
 
@@ -40,10 +40,10 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetItemType(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, out MF_ATTRIBUTE_TYPE pType)
         {
-            fixed (MF_ATTRIBUTE_TYPE* pType2 = &pType)
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (MF_ATTRIBUTE_TYPE* pTypeLocal = &pType)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetItemType(guidKey2, pType2);
+                @this.GetItemType(guidKeyLocal, pTypeLocal);
             }
         }
 
@@ -53,10 +53,10 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void CompareItem(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, in PROPVARIANT Value, out BOOL pbResult)
         {
-            fixed (BOOL* pbResult2 = &pbResult)
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (BOOL* pbResultLocal = &pbResult)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.CompareItem(guidKey2, Value, pbResult2);
+                @this.CompareItem(guidKeyLocal, Value, pbResultLocal);
             }
         }
 
@@ -66,9 +66,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void Compare(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, [global::System.Runtime.InteropServices.Optional] Windows.Win32.Media.MediaFoundation.IMFAttributes pTheirs, MF_ATTRIBUTES_MATCH_TYPE MatchType, out BOOL pbResult)
         {
-            fixed (BOOL* pbResult2 = &pbResult)
+            fixed (BOOL* pbResultLocal = &pbResult)
             {
-                @this.Compare(pTheirs, MatchType, pbResult2);
+                @this.Compare(pTheirs, MatchType, pbResultLocal);
             }
         }
 
@@ -78,25 +78,25 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetUINT32(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, out uint punValue)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetUINT32(guidKey2, out punValue);
+                @this.GetUINT32(guidKeyLocal, out punValue);
             }
         }
 
         internal static unsafe void GetUINT64(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, out ulong punValue)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetUINT64(guidKey2, out punValue);
+                @this.GetUINT64(guidKeyLocal, out punValue);
             }
         }
 
         internal static unsafe void GetDouble(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, out double pfValue)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetDouble(guidKey2, out pfValue);
+                @this.GetDouble(guidKeyLocal, out pfValue);
             }
         }
 
@@ -106,10 +106,10 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetGUID(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, out global::System.Guid pguidValue)
         {
-            fixed (global::System.Guid* pguidValue2 = &pguidValue)
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* pguidValueLocal = &pguidValue)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetGUID(guidKey2, pguidValue2);
+                @this.GetGUID(guidKeyLocal, pguidValueLocal);
             }
         }
 
@@ -119,9 +119,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetStringLength(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, out uint pcchLength)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetStringLength(guidKey2, out pcchLength);
+                @this.GetStringLength(guidKeyLocal, out pcchLength);
             }
         }
 
@@ -131,9 +131,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetString(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, PWSTR pwszValue, uint cchBufSize, [global::System.Runtime.InteropServices.Optional] uint* pcchLength)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetString(guidKey2, pwszValue, cchBufSize, pcchLength);
+                @this.GetString(guidKeyLocal, pwszValue, cchBufSize, pcchLength);
             }
         }
 
@@ -143,10 +143,10 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetAllocatedString(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, out PWSTR ppwszValue, out uint pcchLength)
         {
-            fixed (PWSTR* ppwszValue2 = &ppwszValue)
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (PWSTR* ppwszValueLocal = &ppwszValue)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetAllocatedString(guidKey2, ppwszValue2, out pcchLength);
+                @this.GetAllocatedString(guidKeyLocal, ppwszValueLocal, out pcchLength);
             }
         }
 
@@ -155,9 +155,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetBlobSize(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, out uint pcbBlobSize)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetBlobSize(guidKey2, out pcbBlobSize);
+                @this.GetBlobSize(guidKeyLocal, out pcbBlobSize);
             }
         }
 
@@ -167,9 +167,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetBlob(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, byte[] pBuf, uint cbBufSize, [global::System.Runtime.InteropServices.Optional] uint* pcbBlobSize)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetBlob(guidKey2, pBuf, cbBufSize, pcbBlobSize);
+                @this.GetBlob(guidKeyLocal, pBuf, cbBufSize, pcbBlobSize);
             }
         }
 
@@ -179,9 +179,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetAllocatedBlob(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, byte** ppBuf, out uint pcbSize)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetAllocatedBlob(guidKey2, ppBuf, out pcbSize);
+                @this.GetAllocatedBlob(guidKeyLocal, ppBuf, out pcbSize);
             }
         }
 
@@ -192,26 +192,26 @@ namespace Windows.Win32
         [OverloadResolutionPriority(1)]
         internal static unsafe void GetUnknown<T>(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, out T ppv) where T : class
         {
-            void* ppv2 = default;
+            void* ppvLocal = default;
             try
             {
                 // The key pin sits inside the try, so it is released before the finally runs to
                 // drop the raw reference.
-                fixed (global::System.Guid* guidKey2 = &guidKey)
+                fixed (global::System.Guid* guidKeyLocal = &guidKey)
                 {
                     global::System.Guid riid = typeof(T).GUID;
-                    @this.GetUnknown(guidKey2, &riid, out ppv2);
+                    @this.GetUnknown(guidKeyLocal, &riid, out ppvLocal);
                     // A null pointer gives null. Otherwise the wrapper takes its own reference,
                     // and an unsuitable T fails at this cast.
-                    ppv = ppv2 == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppv2);
+                    ppv = ppvLocal == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppvLocal);
                 }
             }
             finally
             {
                 // Releases the reference the native call returned, including when the cast threw.
-                if (ppv2 != null)
+                if (ppvLocal != null)
                 {
-                    Marshal.Release((nint)ppv2);
+                    Marshal.Release((nint)ppvLocal);
                 }
             }
         }
@@ -221,17 +221,17 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetItem(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, in PROPVARIANT Value)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetItem(guidKey2, Value);
+                @this.SetItem(guidKeyLocal, Value);
             }
         }
 
         internal static unsafe void DeleteItem(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.DeleteItem(guidKey2);
+                @this.DeleteItem(guidKeyLocal);
             }
         }
 
@@ -240,25 +240,25 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetUINT32(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, uint unValue)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetUINT32(guidKey2, unValue);
+                @this.SetUINT32(guidKeyLocal, unValue);
             }
         }
 
         internal static unsafe void SetUINT64(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, ulong unValue)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetUINT64(guidKey2, unValue);
+                @this.SetUINT64(guidKeyLocal, unValue);
             }
         }
 
         internal static unsafe void SetDouble(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, double fValue)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetDouble(guidKey2, fValue);
+                @this.SetDouble(guidKeyLocal, fValue);
             }
         }
 
@@ -268,10 +268,10 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetGUID(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, in global::System.Guid guidValue)
         {
-            fixed (global::System.Guid* guidValue2 = &guidValue)
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidValueLocal = &guidValue)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetGUID(guidKey2, guidValue2);
+                @this.SetGUID(guidKeyLocal, guidValueLocal);
             }
         }
 
@@ -281,10 +281,10 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetString(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, string wszValue)
         {
-            fixed (char* wszValue2 = wszValue)
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (char* wszValueLocal = wszValue)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetString(guidKey2, wszValue2);
+                @this.SetString(guidKeyLocal, wszValueLocal);
             }
         }
 
@@ -294,9 +294,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetBlob(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, byte[] pBuf, uint cbBufSize)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetBlob(guidKey2, pBuf, cbBufSize);
+                @this.SetBlob(guidKeyLocal, pBuf, cbBufSize);
             }
         }
 
@@ -305,9 +305,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetUnknown(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, in global::System.Guid guidKey, object pUnknown)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetUnknown(guidKey2, pUnknown);
+                @this.SetUnknown(guidKeyLocal, pUnknown);
             }
         }
 
@@ -317,9 +317,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetItemByIndex(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, uint unIndex, out global::System.Guid pguidKey, [global::System.Runtime.InteropServices.Optional] PROPVARIANT_unmanaged* pValue)
         {
-            fixed (global::System.Guid* pguidKey2 = &pguidKey)
+            fixed (global::System.Guid* pguidKeyLocal = &pguidKey)
             {
-                @this.GetItemByIndex(unIndex, pguidKey2, pValue);
+                @this.GetItemByIndex(unIndex, pguidKeyLocal, pValue);
             }
         }
 
@@ -329,22 +329,22 @@ namespace Windows.Win32
         [OverloadResolutionPriority(1)]
         internal static unsafe void ActivateObject<T>(this Windows.Win32.Media.MediaFoundation.IMFActivate @this, out T ppv) where T : class
         {
-            void* ppv2 = default;
+            void* ppvLocal = default;
             try
             {
                 global::System.Guid riid = typeof(T).GUID;
-                @this.ActivateObject(&riid, out ppv2);
+                @this.ActivateObject(&riid, out ppvLocal);
                 // A null pointer yields null; otherwise the result is a typed wrapper holding its
                 // own reference.
-                ppv = ppv2 == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppv2);
+                ppv = ppvLocal == null ? default : (T)Marshal.GetObjectForIUnknown((nint)ppvLocal);
             }
             finally
             {
                 // Drops the raw reference from ActivateObject so that only the wrapper keeps the
                 // object alive.
-                if (ppv2 != null)
+                if (ppvLocal != null)
                 {
-                    Marshal.Release((nint)ppv2);
+                    Marshal.Release((nint)ppvLocal);
                 }
             }
         }

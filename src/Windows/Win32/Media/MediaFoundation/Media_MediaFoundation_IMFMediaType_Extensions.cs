@@ -18,9 +18,9 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetBlobSize(this Windows.Win32.Media.MediaFoundation.IMFMediaType @this, in global::System.Guid guidKey, out uint pcbBlobSize)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetBlobSize(guidKey2, out pcbBlobSize);
+                @this.GetBlobSize(guidKeyLocal, out pcbBlobSize);
             }
         }
 
@@ -29,25 +29,25 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void GetBlob(this Windows.Win32.Media.MediaFoundation.IMFMediaType @this, in global::System.Guid guidKey, byte[] pBuf, uint cbBufSize, [global::System.Runtime.InteropServices.Optional] uint* pcbBlobSize)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.GetBlob(guidKey2, pBuf, cbBufSize, pcbBlobSize);
+                @this.GetBlob(guidKeyLocal, pBuf, cbBufSize, pcbBlobSize);
             }
         }
 
         internal static unsafe void SetUINT32(this Windows.Win32.Media.MediaFoundation.IMFMediaType @this, in global::System.Guid guidKey, uint unValue)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetUINT32(guidKey2, unValue);
+                @this.SetUINT32(guidKeyLocal, unValue);
             }
         }
 
         internal static unsafe void SetUINT64(this Windows.Win32.Media.MediaFoundation.IMFMediaType @this, in global::System.Guid guidKey, ulong unValue)
         {
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetUINT64(guidKey2, unValue);
+                @this.SetUINT64(guidKeyLocal, unValue);
             }
         }
 
@@ -57,10 +57,10 @@ namespace Windows.Win32
         /// </summary>
         internal static unsafe void SetGUID(this Windows.Win32.Media.MediaFoundation.IMFMediaType @this, in global::System.Guid guidKey, in global::System.Guid guidValue)
         {
-            fixed (global::System.Guid* guidValue2 = &guidValue)
-            fixed (global::System.Guid* guidKey2 = &guidKey)
+            fixed (global::System.Guid* guidValueLocal = &guidValue)
+            fixed (global::System.Guid* guidKeyLocal = &guidKey)
             {
-                @this.SetGUID(guidKey2, guidValue2);
+                @this.SetGUID(guidKeyLocal, guidValueLocal);
             }
         }
     }
