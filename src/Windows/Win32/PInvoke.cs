@@ -2,7 +2,7 @@
  * Hand-written stand-in for the CsWin32-generated Windows.Win32.PInvoke class: the user32,
  * kernel32, shcore, dxgi and d3d11 functions the code calls, with the friendly overloads it uses
  * (System.Drawing.Point for POINT, string for PCWSTR). Under Mono these resolve through the
- * dllmap in RemoteAgent.exe.config to stubs/native/libwin32stub.so.
+ * dllmap in RemoteAgent.exe.config to libwin32stub.so, built from stubs/native/win32stub.c.
  */
 using System.Runtime.InteropServices;
 using Windows.Win32.Foundation;

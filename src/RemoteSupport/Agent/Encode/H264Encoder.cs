@@ -48,11 +48,11 @@ namespace RemoteSupport.Agent.Encode {
         public long TimestampUs;
     }
 
-  // H.264 encoding through a Windows Media Foundation encoder MFT (the first synchronous one
-  // enumerated, hardware or software), baseline profile. The rest of the agent deals only in
+  // H.264 encoding through a Windows Media Foundation encoder MFT (the first synchronous, so
+  // software, one enumerated), baseline profile. The rest of the agent deals only in
   // microseconds and NV12 frames: the COM/PInvoke Media Foundation types never leak out of this file.
   //
-  // One encoder per codec state, created on the first frame. When the transform's output format
+  // One encoder per size and frame rate. When the transform's output format
   // changes mid stream (MF_E_TRANSFORM_STREAM_CHANGE), the cached sequence header and the output
   // sample are dropped and rebuilt.
   sealed class H264Encoder : IDisposable {

@@ -5,8 +5,8 @@
  * socket. One transfer runs at a time; a second offer meanwhile is refused as busy. Bytes go to a
  * ".part" file beside the target, which replaces the target only once exactly the offered size has
  * arrived; every other outcome (refusal, oversize, short file, a file_end with ok false from the
- * sender, a stop) deletes it. Each accepted or refused offer ends with Completed, after Received
- * or Failed.
+ * sender, a stop) deletes it. Each offer past the side and busy checks ends with Completed, after
+ * Received or Failed.
  */
 using System;
 using System.Collections.Concurrent;
@@ -43,7 +43,7 @@ namespace RemoteSupport.Agent.Features {
             this.target = target;
         }
 
-        /// <summary>Raised for every well-formed offer, before its target is asked for.</summary>
+        /// <summary>Raised for every well-formed offer past the side and busy checks, before its target is asked for.</summary>
         public event Action<FileOffer> Offered;
         public event Action<string, int> Progress;        // name, percent
         public event Action<string, string> Received;     // name, final path

@@ -19,7 +19,7 @@ using Windows.Win32;
 
 namespace RemoteSupport.Agent.Features {
 
-// One filesystem reply, already in unix ms.
+// One directory entry, its time already in unix ms.
 internal sealed class FsEntry {
     public string Name;
     public bool Dir;

@@ -187,7 +187,7 @@ namespace RemoteSupport.Agent.Net
 
         public static IDictionary<string, object> ExistsResult(IList<string> existing)
         {
-            // Copied for the same reason as dirs in WalkResult; TryParseExists reads the key back.
+            // A copy, as with dirs in WalkResult; TryParseExists reads the key back.
             return new Dictionary<string, object> { { "existing", new List<string>(existing) } };
         }
 

@@ -396,8 +396,7 @@ namespace RemoteSupport.Agent.Net
         }
 
         /// <summary>
-        /// Static field initializers run before any static member of the class is used, so
-        /// declaring this after NowUnixMicros is harmless.
+        /// The Unix epoch (UTC) that NowUnixMicros counts from.
         /// </summary>
         private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 

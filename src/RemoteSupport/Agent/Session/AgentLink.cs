@@ -143,7 +143,7 @@ namespace RemoteSupport.Agent.Session
         /// confirms a resume.
         /// </summary>
         private int attempt;
-        private long? reconnectAtMs; // set by Timer actions only
+        private long? reconnectAtMs; // next redial time; null when none is due
 
         /// <summary>
         /// Without resume material the link does a fresh Hello and a technician choice.
@@ -155,8 +155,7 @@ namespace RemoteSupport.Agent.Session
             this.server = server;
             if (resume != null)
             {
-                // Copy at the factory boundary so the worker never shares a mutable token
-                // buffer with caller-supplied state.
+                // Copied so that later changes to the caller's ResumeInfo can't reach the worker.
                 this.resume = new ResumeInfo
                 {
                     Token = resume.Token,

@@ -56,7 +56,7 @@ namespace RemoteSupport.Agent.Session
             cursorThread.Start();
         }
 
-        /// <summary>The monitor with the given id; without one (or no match), the primary, else the first.</summary>
+        /// <summary>The monitor with the given id, or null if none matches; without an id, the primary, else the first.</summary>
         internal static MonitorInfo PickMonitor(IList<MonitorInfo> list, int? id)
         {
             MonitorInfo pick = null;
