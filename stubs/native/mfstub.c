@@ -70,7 +70,7 @@ static HRESULT ok(void) { return S_OK; }
 static uint32_t addref(Obj *o) { return __sync_add_and_fetch(&o->refs, 1); }
 
 /* ---- attribute store (first 30 slots after IUnknown of samples, types, activations) ---- */
-enum { T_U32 = 19, T_U64 = 21, T_GUID = 72, T_STR = 31, T_BLOB = 4113 };
+enum { MF_ATTRIBUTE_UINT32 = 19, MF_ATTRIBUTE_UINT64 = 21, MF_ATTRIBUTE_GUID = 72, MF_ATTRIBUTE_STRING = 31, MF_ATTRIBUTE_BLOB = 4113 };
 typedef struct { GUID key; int type; uint64_t u; GUID g; void *p; uint32_t n; } Item;
 typedef struct { Item *items; int count; } Store;
 static Item *find(Store *s, const GUID *k) { for (int i = 0; i < s->count; i++) if (EQ(&s->items[i].key, k)) return &s->items[i]; return NULL; }
@@ -81,35 +81,35 @@ static Item *put(Store *s, const GUID *k, int type) {
 }
 static void store_clear(Store *s) { for (int i = 0; i < s->count; i++) free(s->items[i].p); free(s->items); s->items = NULL; s->count = 0; }
 static void store_copy(Store *d, Store *s) {
-    for (int i = 0; i < s->count; i++) { Item *it = put(d, &s->items[i].key, s->items[i].type); void *p = it->p; *it = s->items[i]; it->p = NULL; (void)p;
+    for (int i = 0; i < s->count; i++) { Item *it = put(d, &s->items[i].key, s->items[i].type); *it = s->items[i]; it->p = NULL;
         if (s->items[i].p) { it->p = malloc(s->items[i].n + 2); memcpy(it->p, s->items[i].p, s->items[i].n + 2); } }
 }
 
 /* Attribute-bearing objects: Obj header then the store. */
 typedef struct { Obj o; Store st; } AObj;
 #define ST(t) (&((AObj *)(t))->st)
-static HRESULT a_GetUINT32(void *t, const GUID *k, uint32_t *v) { Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != T_U32) return MF_E_INVALIDTYPE; *v = (uint32_t)i->u; return S_OK; }
-static HRESULT a_GetUINT64(void *t, const GUID *k, uint64_t *v) { Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != T_U64) return MF_E_INVALIDTYPE; *v = i->u; return S_OK; }
-static HRESULT a_GetGUID(void *t, const GUID *k, GUID *v) { Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != T_GUID) return MF_E_INVALIDTYPE; *v = i->g; return S_OK; }
-static HRESULT a_GetStringLength(void *t, const GUID *k, uint32_t *n) { Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != T_STR) return MF_E_INVALIDTYPE; *n = i->n / 2; return S_OK; }
+static HRESULT a_GetUINT32(void *t, const GUID *k, uint32_t *v) { Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != MF_ATTRIBUTE_UINT32) return MF_E_INVALIDTYPE; *v = (uint32_t)i->u; return S_OK; }
+static HRESULT a_GetUINT64(void *t, const GUID *k, uint64_t *v) { Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != MF_ATTRIBUTE_UINT64) return MF_E_INVALIDTYPE; *v = i->u; return S_OK; }
+static HRESULT a_GetGUID(void *t, const GUID *k, GUID *v) { Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != MF_ATTRIBUTE_GUID) return MF_E_INVALIDTYPE; *v = i->g; return S_OK; }
+static HRESULT a_GetStringLength(void *t, const GUID *k, uint32_t *n) { Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != MF_ATTRIBUTE_STRING) return MF_E_INVALIDTYPE; *n = i->n / 2; return S_OK; }
 static HRESULT a_GetAllocatedString(void *t, const GUID *k, uint16_t **s, uint32_t *n) {
-    Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != T_STR) return MF_E_INVALIDTYPE;
+    Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != MF_ATTRIBUTE_STRING) return MF_E_INVALIDTYPE;
     *s = malloc(i->n + 2); memcpy(*s, i->p, i->n + 2); if (n) *n = i->n / 2; return S_OK; /* freed with CoTaskMemFree (free under Mono) */
 }
-static HRESULT a_GetBlobSize(void *t, const GUID *k, uint32_t *n) { Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != T_BLOB) return MF_E_INVALIDTYPE; *n = i->n; return S_OK; }
+static HRESULT a_GetBlobSize(void *t, const GUID *k, uint32_t *n) { Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != MF_ATTRIBUTE_BLOB) return MF_E_INVALIDTYPE; *n = i->n; return S_OK; }
 static HRESULT a_GetBlob(void *t, const GUID *k, uint8_t *buf, uint32_t cb, uint32_t *n) {
-    Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != T_BLOB) return MF_E_INVALIDTYPE;
+    Item *i = find(ST(t), k); if (!i) return MF_E_ATTRIBUTENOTFOUND; if (i->type != MF_ATTRIBUTE_BLOB) return MF_E_INVALIDTYPE;
     if (cb < i->n) return MF_E_BUFFERTOOSMALL; memcpy(buf, i->p, i->n); if (n) *n = i->n; return S_OK;
 }
 static HRESULT a_DeleteItem(void *t, const GUID *k) { Store *s = ST(t); Item *i = find(s, k); if (i) { free(i->p); *i = s->items[--s->count]; } return S_OK; }
 static HRESULT a_DeleteAllItems(void *t) { store_clear(ST(t)); return S_OK; }
-static HRESULT a_SetUINT32(void *t, const GUID *k, uint32_t v) { put(ST(t), k, T_U32)->u = v; return S_OK; }
-static HRESULT a_SetUINT64(void *t, const GUID *k, uint64_t v) { put(ST(t), k, T_U64)->u = v; return S_OK; }
-static HRESULT a_SetGUID(void *t, const GUID *k, const GUID *v) { put(ST(t), k, T_GUID)->g = *v; return S_OK; }
+static HRESULT a_SetUINT32(void *t, const GUID *k, uint32_t v) { put(ST(t), k, MF_ATTRIBUTE_UINT32)->u = v; return S_OK; }
+static HRESULT a_SetUINT64(void *t, const GUID *k, uint64_t v) { put(ST(t), k, MF_ATTRIBUTE_UINT64)->u = v; return S_OK; }
+static HRESULT a_SetGUID(void *t, const GUID *k, const GUID *v) { put(ST(t), k, MF_ATTRIBUTE_GUID)->g = *v; return S_OK; }
 static HRESULT a_SetString(void *t, const GUID *k, const uint16_t *s) {
-    uint32_t n = 0; while (s[n]) n++; Item *i = put(ST(t), k, T_STR); i->n = n * 2; i->p = malloc(n * 2 + 2); memcpy(i->p, s, n * 2 + 2); return S_OK;
+    uint32_t n = 0; while (s[n]) n++; Item *i = put(ST(t), k, MF_ATTRIBUTE_STRING); i->n = n * 2; i->p = malloc(n * 2 + 2); memcpy(i->p, s, n * 2 + 2); return S_OK;
 }
-static HRESULT a_SetBlob(void *t, const GUID *k, const uint8_t *b, uint32_t n) { Item *i = put(ST(t), k, T_BLOB); i->n = n; i->p = calloc(1, n + 2); memcpy(i->p, b, n); return S_OK; }
+static HRESULT a_SetBlob(void *t, const GUID *k, const uint8_t *b, uint32_t n) { Item *i = put(ST(t), k, MF_ATTRIBUTE_BLOB); i->n = n; i->p = calloc(1, n + 2); memcpy(i->p, b, n); return S_OK; }
 static HRESULT a_GetCount(void *t, uint32_t *n) { *n = ST(t)->count; return S_OK; }
 
 #define ATTR_SLOTS \
