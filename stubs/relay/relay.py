@@ -233,10 +233,6 @@ async def send_file(path):
     err("# sendfile %s: data sent, agent answer follows as file_end" % path)
 
 
-def num(s):
-    return int(s)
-
-
 async def command(line, pos):
     """Runs one console/script line. pos is the caller's index into seen (for wait)."""
     global pending
@@ -246,7 +242,7 @@ async def command(line, pos):
     c, rest = w[0], (w[1] if len(w) > 1 else "")
     a = shlex.split(rest) if c not in ("chat", "clip", "send", "fs") else []
     if c == "accept":
-        tech = num(a[0]) if a else pending if pending is not None else (TECHS[0]["id"] if TECHS else 1)
+        tech = int(a[0]) if a else pending if pending is not None else (TECHS[0]["id"] if TECHS else 1)
         await accept(tech)
     elif c == "decline":
         pending = None
@@ -259,23 +255,23 @@ async def command(line, pos):
     elif c == "keyframe":
         await send({"t": "keyframe"})
     elif c == "quality":
-        q = {"t": "quality", "fps": num(a[0]), "kbps": num(a[1])}
+        q = {"t": "quality", "fps": int(a[0]), "kbps": int(a[1])}
         if len(a) > 2:
             q["original"] = a[2].lower() in ("1", "true", "original")
         await send(q)
     elif c == "monitor":
-        await send({"t": "monitor", "id": num(a[0])})
+        await send({"t": "monitor", "id": int(a[0])})
     elif c == "input":
         k = a[0]
         if k == "move":
-            await send({"t": "input", "kind": "move", "x": num(a[1]), "y": num(a[2])})
+            await send({"t": "input", "kind": "move", "x": int(a[1]), "y": int(a[2])})
         elif k == "click":
             for down in (True, False):
-                await send({"t": "input", "kind": "button", "x": num(a[1]), "y": num(a[2]),
+                await send({"t": "input", "kind": "button", "x": int(a[1]), "y": int(a[2]),
                             "button": a[3] if len(a) > 3 else "left", "down": down})
         elif k == "wheel":
-            await send({"t": "input", "kind": "wheel", "x": num(a[1]), "y": num(a[2]),
-                        "dy": num(a[3]), "dx": num(a[4]) if len(a) > 4 else 0})
+            await send({"t": "input", "kind": "wheel", "x": int(a[1]), "y": int(a[2]),
+                        "dy": int(a[3]), "dx": int(a[4]) if len(a) > 4 else 0})
         elif k == "key":
             for down in (True, False):
                 await send({"t": "input", "kind": "key", "code": a[1], "down": down})
